@@ -27,14 +27,16 @@ namespace UnityEngine
         {
             get
             {
-                float m12 = 2 * (y * z - w * x), ex = MathF.Asin(Mathf.Clamp(-m12, -1, 1)), ey, ez;
+                float m12 = 2 * (y * z - w * x), m02 = 2 * (x * z + w * y), m22 = 1 - 2 * (x * x + y * y), ey, ez;
+                float ex = MathF.Atan2(-m12, MathF.Sqrt(m02 * m02 + m22 * m22));
                 if (MathF.Abs(m12) < 0.999999f)
                 {
-                    ey = MathF.Atan2(2 * (x * z + w * y), 1 - 2 * (x * x + y * y));
+                    ey = MathF.Atan2(m02, m22);
                     ez = MathF.Atan2(2 * (x * y + w * z), 1 - 2 * (x * x + z * z));
                 }
                 else
                 {
+                    // gimbal lock: the z turn is folded into y
                     ey = MathF.Atan2(-2 * (x * z - w * y), 1 - 2 * (y * y + z * z));
                     ez = 0;
                 }
@@ -46,7 +48,7 @@ namespace UnityEngine
         static float Positive(float rad)
         {
             float a = rad * Mathf.Rad2Deg;
-            return a < -0.005729578f ? a + 360 : a > 359.99427f ? a - 360 : a;
+            return (a < -0.005729578f ? a + 360 : a > 359.99427f ? a - 360 : a) + 0f; // + 0f turns -0 into 0
         }
 
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
