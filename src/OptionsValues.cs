@@ -302,9 +302,12 @@ public static class OptionsValues
 		notify(key);
 	}
 
+	/// <summary>
+	/// Settings change while the game is paused, so paused listeners hear it too.
+	/// </summary>
 	private static void notify(string key)
 	{
-		GlobalEvents.SendEvent(new OptionsValueChangedEvent(key));
+		GlobalEvents.SendEvent(new OptionsValueChangedEvent(key), true);
 	}
 
 	#endregion
