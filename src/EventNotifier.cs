@@ -4,8 +4,8 @@ using UnityEngine;
 /// <summary>
 /// A per-object event bus: listeners register by event name with an owner, and SendEvent calls
 /// them in the order they registered. A listener whose owner has been destroyed is dropped and
-/// hears nothing more. Listeners whose owner is disabled (a paused IPausable) are skipped unless
-/// the sender asks to include them.
+/// hears nothing more. Listeners whose owner's object is inactive are skipped unless the sender
+/// asks to include them; a disabled (paused) owner still hears, so it can resume itself.
 /// </summary>
 public class EventNotifier : MonoBehaviour
 {
@@ -49,7 +49,7 @@ public class EventNotifier : MonoBehaviour
 	/// Listeners added while sending hear the next event, not this one; listeners removed while
 	/// sending are not called.
 	/// </summary>
-	public void SendEvent(Event e, bool includeDisabled = false)
+	public void SendEvent(Event e, bool includeInactive = false)
 	{
 		List<Listener> list;
 		if (!_listeners.TryGetValue(e.Name, out list))
@@ -57,7 +57,7 @@ public class EventNotifier : MonoBehaviour
 		list.RemoveAll(l => l.Owner == null);
 		foreach (Listener l in list.ToArray())
 		{
-			if (!l.Removed && l.Owner != null && (includeDisabled || l.Owner.enabled))
+			if (!l.Removed && l.Owner != null && (includeInactive || l.Owner.gameObject.activeInHierarchy))
 				l.Callback(e);
 		}
 	}

@@ -31,9 +31,9 @@ public static class GlobalEvents
 		notifier.Listen(eventName, owner, callback);
 	}
 
-	public static void SendEvent(EventNotifier.Event e, bool includeDisabled = false)
+	public static void SendEvent(EventNotifier.Event e, bool includeInactive = false)
 	{
-		notifier.SendEvent(e, includeDisabled);
+		notifier.SendEvent(e, includeInactive);
 	}
 
 	public static void RemoveAllListenersForOwner(MonoBehaviour owner)

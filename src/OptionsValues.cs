@@ -303,7 +303,7 @@ public static class OptionsValues
 	}
 
 	/// <summary>
-	/// Settings change while the game is paused, so paused listeners hear it too.
+	/// Sent to inactive objects too, so hidden screens and cameras keep up with the settings.
 	/// </summary>
 	private static void notify(string key)
 	{

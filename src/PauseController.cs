@@ -69,7 +69,7 @@ public static class PauseController
 	private static void pause(PauseGroup group, string tag)
 	{
 		_layers.Add(new KeyValuePair<PauseGroup, string>(group, tag));
-		// Sent to disabled listeners too, so that every layer counter sees each pause and resume.
+		// Sent to inactive objects too, so that every layer counter sees each pause and resume.
 		GlobalEvents.SendEvent(new PauseEvent(group, tag), true);
 	}
 

@@ -23,7 +23,6 @@ public class TriggerOnEvent : MonoBehaviour
 
 	private void onEvent(EventNotifier.Event e)
 	{
-		if (isActiveAndEnabled)
-			OnTriggered.Invoke();
+		OnTriggered.Invoke();
 	}
 }
