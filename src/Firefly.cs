@@ -1,5 +1,5 @@
 using UnityEngine;
-using Easing;
+using static Easing;
 using pip;
 
 public class Firefly : MonoBehaviour, IPausable, PipFood
@@ -61,7 +61,7 @@ public class Firefly : MonoBehaviour, IPausable, PipFood
 		}
 		
 		_pauseHandler = GetComponent<PauseHandler>();
-		_easingDelegate = Easing.Easing.GetFunction(FadeEasingFunction, FadeEasingFlow);
+		_easingDelegate = Easing.GetFunction(FadeEasingFunction, FadeEasingFlow);
 		GlobalEvents.Listen("POST_ROOM_SWITCH", this, onRoomTransition);
 	}
 	

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 [RequireComponent( typeof( AudioSource ) )]
-public class LevelUpScreen : ScreenState {
+public class LevelUpScreen : ScreenState, MenuController {
 	public LevelUpUIElement Header;
 	public LevelUpSlotMachinePanel SlotMachinePanel;
 
