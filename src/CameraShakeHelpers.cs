@@ -49,7 +49,7 @@ public static class CameraShakeHelpers {
 			if (_t < _duration) {
 				_t += Time.deltaTime;
 				float strength = _impact * OFFSET_PER_IMPACT * Mathf.Clamp01(1f - _t / _duration);
-				_offset = Random.insideUnitCircle * strength;
+				_offset = new Vector3(Random.Range(-strength, strength), Random.Range(-strength, strength), 0f);
 				transform.localPosition += _offset;
 			}
 		}

@@ -1,84 +1,68 @@
 using UnityEngine;
 
 /// <summary>
-/// Setters for single components of a transform's position, scale and rotation. The 2D setters
-/// keep z.
+/// Setters for single components of a transform's position, scale and rotation; every other
+/// component keeps its value (the 2D setters keep z).
 /// </summary>
 public static class TransformExtensions {
 
 	public static void SetPosition2D(this Transform self, float x, float y) {
-		self.position = new Vector3(x, y, self.position.z);
+		self.position = with(self.position, x, y);
 	}
 
 	public static void SetPosition2D(this Transform self, Vector2 position) {
-		self.SetPosition2D(position.x, position.y);
+		self.position = with(self.position, position.x, position.y);
 	}
 
 	public static void SetLocalPosition2D(this Transform self, float x, float y) {
-		self.localPosition = new Vector3(x, y, self.localPosition.z);
+		self.localPosition = with(self.localPosition, x, y);
 	}
 
 	public static void SetLocalPosition2D(this Transform self, Vector2 position) {
-		self.SetLocalPosition2D(position.x, position.y);
+		self.localPosition = with(self.localPosition, position.x, position.y);
 	}
 
 	public static void SetX(this Transform self, float x) {
-		Vector3 v = self.position;
-		v.x = x;
-		self.position = v;
+		self.position = with(self.position, x: x);
 	}
 
 	public static void SetY(this Transform self, float y) {
-		Vector3 v = self.position;
-		v.y = y;
-		self.position = v;
+		self.position = with(self.position, y: y);
 	}
 
 	public static void SetLocalX(this Transform self, float x) {
-		Vector3 v = self.localPosition;
-		v.x = x;
-		self.localPosition = v;
+		self.localPosition = with(self.localPosition, x: x);
 	}
 
 	public static void SetLocalY(this Transform self, float y) {
-		Vector3 v = self.localPosition;
-		v.y = y;
-		self.localPosition = v;
+		self.localPosition = with(self.localPosition, y: y);
 	}
 
 	public static void SetLocalZ(this Transform self, float z) {
-		Vector3 v = self.localPosition;
-		v.z = z;
-		self.localPosition = v;
+		self.localPosition = with(self.localPosition, z: z);
 	}
 
 	public static void SetScaleX(this Transform self, float x) {
-		Vector3 v = self.localScale;
-		v.x = x;
-		self.localScale = v;
+		self.localScale = with(self.localScale, x: x);
 	}
 
 	public static void SetScaleY(this Transform self, float y) {
-		Vector3 v = self.localScale;
-		v.y = y;
-		self.localScale = v;
+		self.localScale = with(self.localScale, y: y);
 	}
 
 	public static void SetScaleZ(this Transform self, float z) {
-		Vector3 v = self.localScale;
-		v.z = z;
-		self.localScale = v;
+		self.localScale = with(self.localScale, z: z);
 	}
 
 	/// <summary>
 	/// Sets x and y of the local scale to the same value.
 	/// </summary>
 	public static void SetScaleXY(this Transform self, float scale) {
-		self.SetScale2D(scale, scale);
+		self.localScale = with(self.localScale, scale, scale);
 	}
 
 	public static void SetScale2D(this Transform self, float x, float y) {
-		self.localScale = new Vector3(x, y, self.localScale.z);
+		self.localScale = with(self.localScale, x, y);
 	}
 
 	public static void SetAnchoredPos(this RectTransform self, float x, float y) {
@@ -97,21 +81,15 @@ public static class TransformExtensions {
 	/// The SetLocalRotation setters change one local Euler angle, in degrees.
 	/// </summary>
 	public static void SetLocalRotationX(this Transform self, float degrees) {
-		Vector3 v = self.localEulerAngles;
-		v.x = degrees;
-		self.localEulerAngles = v;
+		self.localEulerAngles = with(self.localEulerAngles, x: degrees);
 	}
 
 	public static void SetLocalRotationY(this Transform self, float degrees) {
-		Vector3 v = self.localEulerAngles;
-		v.y = degrees;
-		self.localEulerAngles = v;
+		self.localEulerAngles = with(self.localEulerAngles, y: degrees);
 	}
 
 	public static void SetLocalRotationZ(this Transform self, float degrees) {
-		Vector3 v = self.localEulerAngles;
-		v.z = degrees;
-		self.localEulerAngles = v;
+		self.localEulerAngles = with(self.localEulerAngles, z: degrees);
 	}
 
 	/// <summary>
@@ -121,6 +99,10 @@ public static class TransformExtensions {
 	public static Rect GetWorldRect(this RectTransform self, Vector3[] cornersBuffer) {
 		self.GetWorldCorners(cornersBuffer);
 		// Corners run bottom-left, top-left, top-right, bottom-right.
-		return Rect.MinMaxRect(cornersBuffer[0].x, cornersBuffer[0].y, cornersBuffer[2].x, cornersBuffer[2].y);
+		return new Rect(cornersBuffer[0], cornersBuffer[2] - cornersBuffer[0]);
+	}
+
+	private static Vector3 with(Vector3 v, float? x = null, float? y = null, float? z = null) {
+		return new Vector3(x ?? v.x, y ?? v.y, z ?? v.z);
 	}
 }
