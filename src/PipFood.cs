@@ -1,0 +1,7 @@
+/// <summary>
+/// Something pip can chase and eat; pip calls TargetFood each step while it goes for it.
+/// </summary>
+public interface PipFood
+{
+    void TargetFood(bool pipDoneEating);
+}
