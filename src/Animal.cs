@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// An entry of AnimalContainer.allAnimals.
+/// </summary>
+public class Animal : ScriptableObject
+{
+}
