@@ -53,7 +53,7 @@ public class ApproachOrbitAroundPoint : MonoBehaviour, IPausable
 
         if (CircleDuration > 0f)
             CirclePosition = Mathf.Repeat(CirclePosition + Time.fixedDeltaTime / CircleDuration, 1f);
-        _currentRadius = Mathf.MoveTowards(_currentRadius, Radius, ApproachSpeed * Time.fixedDeltaTime);
+        _currentRadius = _currentRadius.Approach(Radius, ApproachSpeed * Time.fixedDeltaTime);
         place();
     }
 

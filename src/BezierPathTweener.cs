@@ -38,14 +38,15 @@ public class BezierPathTweener
         _duration = duration;
         _target = target;
         _ease = Easing.GetFunction(function, flow);
-        _sampleStep = Mathf.Clamp(sampleStep, 0.001f, 1f);
         _t = 0f;
 
-        _lengths = new float[Mathf.CeilToInt(1f / _sampleStep) + 1];
+        int samples = Mathf.Max(1, Mathf.RoundToInt(1f / Mathf.Max(sampleStep, 0.001f)));
+        _sampleStep = 1f / samples;
+        _lengths = new float[samples + 1];
         Vector2 prev = evaluate(0f);
         for (int i = 1; i < _lengths.Length; i++)
         {
-            Vector2 p = evaluate(Mathf.Min(1f, i * _sampleStep));
+            Vector2 p = evaluate(i * _sampleStep);
             _lengths[i] = _lengths[i - 1] + Vector2.Distance(prev, p);
             prev = p;
         }

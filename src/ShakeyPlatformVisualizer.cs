@@ -39,7 +39,7 @@ public class ShakeyPlatformVisualizer : MonoBehaviour, IPausable
 
         Vector2 offset = Vector2.zero;
         if (_shakeT > 0f)
-            offset += Random.insideUnitCircle * ShakeMagnitude;
+            offset += new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 1f)) * ShakeMagnitude;
         if (_bumpT > 0f)
             offset.y += Mathf.Sin(Mathf.PI * (1f - _bumpT / BumpDuration)) * BumpHeight;
         transform.SetLocalPosition2D(_restPos + offset);
