@@ -65,8 +65,8 @@ public class AuraReactiveScenery : MonoBehaviour, IPausable
 
 	private void Awake()
 	{
-		_auraCheck = new Timer(0.2f, repeat: false, start: false, OnExitedAura);
-		_fadeTimer = new Timer(fadeTime, repeat: false, start: false, OnFadeCompleted);
+		_auraCheck = new Timer(0.2f, loops: false, startsImmediately: false, OnExitedAura);
+		_fadeTimer = new Timer(fadeTime, loops: false, startsImmediately: false, OnFadeCompleted);
 		anim = GetComponentInChildren<Animator>();
 		_sprites = GetComponentsInChildren<SpriteRenderer>();
 	}

@@ -24,8 +24,8 @@ public class AuraSwitchDiagramController : MonoBehaviour, IPausable
 
 	private void Awake()
 	{
-		_resetTimer = new Timer(DelayToResetIfIncomplete, repeat: false, start: false, onReset);
-		_cooldown = new Timer(CooldownOnPointActivation, repeat: false, start: true);
+		_resetTimer = new Timer(DelayToResetIfIncomplete, loops: false, startsImmediately: false, onReset);
+		_cooldown = new Timer(CooldownOnPointActivation, loops: false, startsImmediately: true);
 		// Completed immediately so the first point can be lit without waiting out the cooldown.
 		_cooldown.complete();
 		for (int i = 0; i < Points.Length; i++)
@@ -73,7 +73,7 @@ public class AuraSwitchDiagramController : MonoBehaviour, IPausable
 			_resetTimer.Paused = true;
 			if (!string.IsNullOrEmpty(GlobalSwitchToSetOnComplete))
 			{
-				GlobalStats.SetSwitchState(GlobalSwitchToSetOnComplete, setting: true);
+				GlobalStats.SetSwitchState(GlobalSwitchToSetOnComplete, state: true);
 			}
 		}
 	}

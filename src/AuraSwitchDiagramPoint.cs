@@ -45,7 +45,7 @@ public class AuraSwitchDiagramPoint : MonoBehaviour, IPausable
 		}
 		if (!string.IsNullOrEmpty(GlobalSwitchWhenActivated))
 		{
-			GlobalStats.SetSwitchState(GlobalSwitchWhenActivated, setting: true);
+			GlobalStats.SetSwitchState(GlobalSwitchWhenActivated, state: true);
 		}
 	}
 
@@ -78,7 +78,7 @@ public class AuraSwitchDiagramPoint : MonoBehaviour, IPausable
 		}
 		if (!string.IsNullOrEmpty(GlobalSwitchWhenActivated))
 		{
-			GlobalStats.SetSwitchState(GlobalSwitchWhenActivated, setting: false);
+			GlobalStats.SetSwitchState(GlobalSwitchWhenActivated, state: false);
 		}
 	}
 

@@ -16,7 +16,7 @@ public class AutosaveSplashScreen : AnimatedScreenState
         base.Awake();
         // The one-shot timer is built in Awake, so changes to DelayOnPopScreen after Awake have no
         // effect.
-        _popScreenDelay = new Timer(DelayOnPopScreen, autoStart: false, autoReset: false, PopScreen);
+        _popScreenDelay = new Timer(DelayOnPopScreen, loops: false, startsImmediately: false, PopScreen);
         if (OnCloseDone != null)
         {
             ClosedCallback = delegate

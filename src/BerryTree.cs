@@ -37,8 +37,8 @@ public class BerryTree : MonoBehaviour, IPausable
 	private void Start()
 	{
 		_growthEasingDelegate = Easing.GetFunction(GrowthFunction, GrowthFlow);
-		_regrowDelayTimer = new Timer(RegrowDelay, repeat: false, start: false, onRegrowDelayComplete);
-		_growthTimer = new Timer(TimeToGrow, repeat: false, start: false, onGrowthComplete);
+		_regrowDelayTimer = new Timer(RegrowDelay, loops: false, startsImmediately: false, onRegrowDelayComplete);
+		_growthTimer = new Timer(TimeToGrow, loops: false, startsImmediately: false, onGrowthComplete);
 		if (needBerry())
 		{
 			beginGrowth();

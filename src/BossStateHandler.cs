@@ -90,7 +90,7 @@ public class BossStateHandler : MonoBehaviour, IPausable
 	public void SetBossSpawned()
 	{
 		GlobalStats.StartTrackingDamage();
-		GlobalEvents.SendEvent(new bossspawn_event(HealthNpcid.gameObject, useTimer: false));
+		GlobalEvents.SendEvent(new bossspawn_event(HealthNpcid.gameObject, isSecondary: false));
 	}
 
 	private void Start()

@@ -39,7 +39,7 @@ public class ChestDetector : MonoBehaviour
             if(voice != null)
             {
                 // The text stays on screen for 1.2 seconds.
-                voice.DisplayText(TextToDisplay, 1.2f, sourceOfVoice: NpcVoice);
+                voice.DisplayText(TextToDisplay, 1.2f, true, false, false, NpcVoice);
 
                 Vector2 newPos = Vector2.zero;
 

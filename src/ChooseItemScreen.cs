@@ -49,7 +49,7 @@ public class ChooseItemScreen : ScreenState
 		// With movement inputs the delay is zero, so releasing the wheel button closes at once.
 		// With the secondary stick, the stick must stay centred for CloseDelay seconds, so a brief
 		// pass through the dead zone does not close the wheel.
-		_popOffTimer = new Timer(NavigateWithMovementInputs ? 0f : CloseDelay, autoUnscaled: false, resetOnEnable: true, OnPopOff);
+		_popOffTimer = new Timer(NavigateWithMovementInputs ? 0f : CloseDelay, loops: false, startsImmediately: true, OnPopOff);
 	}
 
 	private void InitItemCounts()
@@ -122,7 +122,7 @@ public class ChooseItemScreen : ScreenState
 			// between neighbours.
 			dirWeight = ((_prevSelected != 0 && _prevSelected != 2) ? InputHelper.DirectionWeight.Horizontal : InputHelper.DirectionWeight.Vertical);
 		}
-		InputHelper.Direction direction = ((!NavigateWithMovementInputs) ? InputHelper.GetSecondaryAxisDirection(dirWeight) : InputHelper.GetMovementAxisDirection(dirWeight));
+		InputHelper.Direction direction = ((!NavigateWithMovementInputs) ? InputHelper.GetSecondaryAxisDirection(dirWeight, 0.2f, 0.2f) : InputHelper.GetMovementAxisDirection(dirWeight, 0.2f, 0.2f));
 		switch (direction)
 		{
 		case InputHelper.Direction.Left:

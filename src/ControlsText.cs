@@ -26,11 +26,11 @@ public class ControlsText : ControlsVisual
 		string localizedText2 = LocalizationManager.GetLocalizedText(Suffix, getSource());
 		if (usingController)
 		{
-			Text.text = localizedText + ControllerPrefix + InputHelper.GetKeyName(ActionName, gamepad: true) + ControllerSuffix + localizedText2;
+			Text.text = localizedText + ControllerPrefix + InputHelper.GetKeyName(ActionName, usingController: true) + ControllerSuffix + localizedText2;
 		}
 		else
 		{
-			Text.text = localizedText + KeyboardPrefix + InputHelper.GetKeyName(ActionName) + KeyboardSuffix + localizedText2;
+			Text.text = localizedText + KeyboardPrefix + InputHelper.GetKeyName(ActionName, false) + KeyboardSuffix + localizedText2;
 		}
 	}
 

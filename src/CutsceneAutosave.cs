@@ -10,6 +10,6 @@ public class CutsceneAutosave : CutsceneBehavior
     {
         GlobalEvents.SendEvent(new SaveGameEvent(false, true));
         SaveData.GatherMiscSaveData();
-        SaveData.ExclusiveAutosaveToDisk();
+        SaveData.ExclusiveAutosaveToDisk(true);
     }
 }

@@ -27,7 +27,7 @@ public class Cutscene_Flashback : CutsceneBehavior, IPausable
         base.Awake();
         _gameSavedText = GetComponent<SaveGameText>();
         // The timer ignores timescale so the load still happens while the game is paused.
-        _sceneLoadTimer = new Timer(SceneLoadDelay, autorun: false, considerTimeScale: false, onTimerComplete: onSceneLoad);
+        _sceneLoadTimer = new Timer(SceneLoadDelay, loops: false, startsImmediately: false, callback: onSceneLoad);
     }
 
     public override void RunStep()

@@ -111,7 +111,7 @@ public class DraiLezBossPhaseHandler : MonoBehaviour, IPausable
         }
 
         DraiBrain.EnterPhase(null, currentPhaseData.DraiGroundActionState);
-        BookBrain.EnterPhase(currentPhaseData.BookFlyingActionStates);
+        BookBrain.EnterPhase(currentPhaseData.BookFlyingActionStates, null);
     }
     
     void onBossDied(EventNotifier.Event e)

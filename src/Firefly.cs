@@ -1,6 +1,6 @@
 using UnityEngine;
-using Easing;
-using pip;
+using static Easing;
+using static pip;
 
 public class Firefly : MonoBehaviour, IPausable, PipFood
 {
@@ -61,7 +61,7 @@ public class Firefly : MonoBehaviour, IPausable, PipFood
 		}
 		
 		_pauseHandler = GetComponent<PauseHandler>();
-		_easingDelegate = Easing.Easing.GetFunction(FadeEasingFunction, FadeEasingFlow);
+		_easingDelegate = Easing.GetFunction(FadeEasingFunction, FadeEasingFlow);
 		GlobalEvents.Listen("POST_ROOM_SWITCH", this, onRoomTransition);
 	}
 	

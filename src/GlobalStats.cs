@@ -146,7 +146,7 @@ public class GlobalStats : MonoBehaviour {
 	{
 		if (globstats == null) {
 			globstats = this;
-            _xpAwardTimer = new Timer(1f, autostart: false, persistOnReload: false, awardXP);
+            _xpAwardTimer = new Timer(1f, loops: false, startsImmediately: false, awardXP);
             _cutsceneStartedEvent = new CutsceneStartedEvent();
             if (!SaveData.DataLoaded)
             {
@@ -211,7 +211,7 @@ public class GlobalStats : MonoBehaviour {
 
     private void onShowEscapeTimer(EventNotifier.Event e)
     {
-        _escapeTimer = new Timer(EscapeTimerDuration, autostart: false, persistOnReload:true, onEscapeComplete);
+        _escapeTimer = new Timer(EscapeTimerDuration, loops: false, startsImmediately: true, onEscapeComplete);
         GameHudScreen.Instance.ShowEscapeTimer();
     }
 
@@ -299,7 +299,7 @@ public class GlobalStats : MonoBehaviour {
 			var textMan = CanvasWorld.Instance.GetAvailableVoice(globstats.LevelUpVoiceType.NPCName);
 			if (textMan != null && globstats != null)
 			{
-				textMan.DisplayText("LEVEL UP",1.3f,clear:false, useZLayer:true, balloon: false, npcType:globstats.LevelUpVoiceType);
+				textMan.DisplayText("LEVEL UP",1.3f,animateText:false, loot:true, preLocalized: false, voiceType:globstats.LevelUpVoiceType);
                 textMan.transform.SetPosition2D(PlayerReference.Transform.position.x, PlayerReference.Transform.position.y + 1f);
 			}
 		}

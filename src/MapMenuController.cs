@@ -338,7 +338,7 @@ public class MapMenuController : MonoBehaviour, MenuController
             {
                 _areaNameShowing = true;
                 MenuAudioSfxHelper.PlayMapLegendOpen();
-                AreaNameGroup.RunAnim(LegendAnimDuration);
+                AreaNameGroup.RunAnim(LegendAnimDuration, false);
             }
         }
         else if (_areaNameShowing)

@@ -74,6 +74,6 @@ public class MusicDataPreviewer : MonoBehaviour
 	public void StopMusic()
 	{
 		// Stops all music, not just the previewed data.
-		GlobalEvents.SendEvent(new StopMusicEvent(StopMusicEvent.StopType.AllMusic));
+		GlobalEvents.SendEvent(new StopMusicEvent(StopMusicEvent.StopType.AllMusic, null, 0f));
 	}
 }

@@ -190,7 +190,7 @@ public class NPCDoppelgangerBrain : NPCBrain
         _lookBelow = GetComponent<NPClookbelow>();
         // The cooldown starts completed, so the first attack is allowed as soon as the hero form
         // is in range.
-        _attackCooldown = new Timer(Random.Range(AttackCooldownRange.x, AttackCooldownRange.y), oneUpdateEveryFrame: false, freezeWhenNotLoaded: true);
+        _attackCooldown = new Timer(Random.Range(AttackCooldownRange.x, AttackCooldownRange.y), loops: false, startsImmediately: true);
         _attackCooldown.complete();
         _stabFavor = 0.85f;
         // These keep the blob stun animation names, because enterHeroForm overwrites them with the

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Extensions;
+using Event = EventNotifier.Event;
 
 public class NPCEarthElementalBrain : NPCBrain
 {

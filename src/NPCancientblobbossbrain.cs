@@ -620,7 +620,7 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 			ambientsoundmanager_blurble.SetActive(false);
 			runedestroy_scene.SetActive(true);
 			SaveData.LogEnemyTypeKilled(enemyType);
-			GlobalEvents.SendEvent(new monsterkill(base.gameObject, effects: true, events: true));
+			GlobalEvents.SendEvent(new monsterkill(base.gameObject, hitByHeroOrCompanion: true, downedByHero: true));
 			GlobalStats.StopTrackingDamage();
 			GlobalEvents.SendEvent(new boss_dead());
 			GlobalEvents.SendEvent(new StopMusicEvent());
@@ -1065,7 +1065,7 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 	private void OnActivate(EventNotifier.Event e)
 	{
 		GlobalStats.StartTrackingDamage();
-		GlobalEvents.SendEvent(new bossspawn_event(base.gameObject, startmusic: false));
+		GlobalEvents.SendEvent(new bossspawn_event(base.gameObject, isSecondary: false));
 		startboss = true;
 	}
 }

@@ -713,7 +713,7 @@ public class NPCchtalboss1brain : MonoBehaviour, IPausable
         if (npcid.life <= 0 && !defeated)
         {
             GlobalEvents.SendEvent(new flashEvent());
-            GlobalEvents.SendEvent(new monsterkill(gameObject));
+            GlobalEvents.SendEvent(new monsterkill(gameObject, true, true));
             GlobalStats.StopTrackingDamage();
             GlobalEvents.SendEvent(new boss_dead());
             SaveData.LogEnemyTypeKilled(enemyType);

@@ -12,7 +12,7 @@ public static class PausableWait {
     private static WaitForFixedUpdate _waitForFixedUpdate = new WaitForFixedUpdate();
 
     public static Coroutine WaitForSecondsPausable(this MonoBehaviour self, float delay,
-            bool fixedTimeStep) {
+            bool fixedTimeStep = false) {
         if (!fixedTimeStep) {
             return self.StartCoroutine(waitForSecondsPausable(delay, self));
         } else {

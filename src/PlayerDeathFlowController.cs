@@ -483,7 +483,7 @@ public class PlayerDeathFlowController : MonoBehaviour
 	private void onPlayerDeath(EventNotifier.Event e)
 	{
 		// Fresh timer each death; InitialDelay is the wait that updateDying runs first.
-		_stepTimer = new Timer(InitialDelay, doRepeat: false, startFinished: true);
+		_stepTimer = new Timer(InitialDelay, loops: false, startsImmediately: true);
 
 		if (DeathConversations != null)
 		{
@@ -524,14 +524,12 @@ public class PlayerDeathFlowController : MonoBehaviour
 
 		switch (selection)
 		{
-			// The index names and the loadCampfire values are crossed: index 0 passes true and
-			// index 1 passes false. Keep each index matched to its menu entry.
 			case CHECKPOINT_LOAD_INDEX:
-				PauseMenuController.HandleReload(loadCampfire: true);
+				PauseMenuController.HandleReload(fromCheckpoint: true);
 				break;
 
 			case CAMPFIRE_LOAD_INDEX:
-				PauseMenuController.HandleReload(loadCampfire: false);
+				PauseMenuController.HandleReload(fromCheckpoint: false);
 				break;
 
 			// Any unknown selection is handled like quit.
@@ -543,13 +541,12 @@ public class PlayerDeathFlowController : MonoBehaviour
 					// if we have a separate autosave file, it must mean whatever is in the file should not act as a backup checkpoint
 					if (SaveSlotData.AutosaveExistsForSlot(SaveData.LoadedSaveSlotName))
 					{
-						// Reloads from disk before the wipe so the save-file panel shows the saved
-						// state, not the in-memory run.
-						SaveData.LoadFromDisk("AUTO", saveFilePanelIsOpen: true, SaveData.HeroStats.HeroSkin);
+						// Reloads the slot keeping this run's persistent data, which also autosaves it.
+						SaveData.LoadFromDisk("AUTO", retainPersistentData: true, SaveData.HeroStats.HeroSkin);
 					}
 					else
 					{
-						SaveData.LoadFromDisk(SaveData.LoadedSaveSlotName, saveFilePanelIsOpen: true, SaveData.HeroStats.HeroSkin);
+						SaveData.LoadFromDisk(SaveData.LoadedSaveSlotName, retainPersistentData: true, SaveData.HeroStats.HeroSkin);
 					}
 				}
 				SaveData.WipeLoadedData();

@@ -1,7 +1,6 @@
 using UnityEngine;
-using EventNotifier;
 
-public class RoomShockwaveEvent : Event
+public class RoomShockwaveEvent : EventNotifier.Event
 {
 	/// <summary>
 	/// Event name used to identify a room-wide shockwave; carries the damage and the object that

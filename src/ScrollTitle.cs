@@ -42,9 +42,9 @@ public class ScrollTitle : MonoBehaviour
 
         // The format string itself is localized, so each language can place the entry name
         // wherever its {0} falls.
-        string localisedNewEntry = LocalizationManager.GetLocalizedText("New Entry: {0}");
+        string localisedNewEntry = LocalizationManager.GetLocalizedText("New Entry: {0}", null);
 
-        LoreText.text = string.Format(localisedNewEntry, LocalizationManager.GetLocalizedText(args.loreName));
+        LoreText.text = string.Format(localisedNewEntry, LocalizationManager.GetLocalizedText(args.loreName, null));
 
         if (LoreTitleObject.activeSelf)
         {

@@ -119,7 +119,7 @@ public class UITMPTagParser : MonoBehaviour, IPausable
 				// rather than adding timers.
 				if (_animTimer == null)
 				{
-					_animTimer = new Timer(0.5f, repeat: true, start: true, onAnimToggle);
+					_animTimer = new Timer(0.5f, loops: true, startsImmediately: true, onAnimToggle);
 				}
 				else
 				{

@@ -47,9 +47,9 @@ public class purchasable_item : Interactable
 			Text_manager voice = CanvasWorld.Instance.GetAvailableVoice(textVoiceType.NPCName);
 
 			voice.DisplayText(text, this.text_duration,
-				pauses: true,
-				showVisual: false,
-				doVoice: true, textVoiceType);
+				animateText: true,
+				loot: false,
+				preLocalized: true, textVoiceType);
 
 			voice.transform.SetPosition2D(Destination.transform.position);
 		}
