@@ -55,7 +55,7 @@ void Awake()
         //if we haven't opened this chest, if we have chest detection, and if we don't have the toggle turned off, broadcast an event for anything that listens for that!
         if (!opened && SaveData.GetTotalUpgradeCount(UpgradeType.UpgradeCategory.ChestDetection) > 0 && GlobalStats.GetSwitchState("chest_detection_on", true))
         {
-            Vector2Int? offset = RoomLoadingManager.GetRoomOffsetForObject(transform);
+            IntegerVector? offset = RoomLoadingManager.GetRoomOffsetForObject(transform);
             //only buzz if in the same room (or in the process of switching rooms)
             if (!offset.HasValue)
 			{

@@ -1,4 +1,3 @@
-using GlobalSettings;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -224,7 +224,7 @@ public class ContextualDialogQuipManager : MonoBehaviour, IPausable {
 
         textManager.DisplayText( quipEntry.DialogText, quipEntry.TextDuration, true, false, false, quipEntry.NpcVoice );
 
-        if ( quipEntry.DialogDestination != NPCTypes.None ) {
+        if ( quipEntry.DialogDestination != NPC_type.none ) {
             GameObject npc = PlayerReference.GetNPC( quipEntry.DialogDestination );
             if ( npc != null ) {
                 textManager.transform.SetPosition2D( npc.transform.position.x, npc.transform.position.y + QUIP_Y_OFFSET );

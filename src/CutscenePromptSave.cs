@@ -42,7 +42,7 @@ public class CutscenePromptSave : CutsceneBehavior
 
     void onSaveCallback(SaveGameScreen.SaveCallbackDecision decision, string param)
     {
-        if (decision == SaveGameScreen.SaveCallbackDecision.Save)
+        if (decision == SaveGameScreen.SaveCallbackDecision.Rest)
         {
             GlobalEvents.SendEvent(new SaveGameEvent(RecoverHealth, false));
             _saveGameText.ShowText();

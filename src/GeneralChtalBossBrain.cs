@@ -408,7 +408,7 @@ public class GeneralChtalBossBrain : NPCBrain
 
         // The blind animation starts only once. It is skipped while any of the three blind states
         // is already playing, or while the boss is airborne or uninterruptable.
-        if (_uninterruptable <= 0 && _moveForward.grounded && _npcid.state == NPCID.State.IN && _blinded && !_anim.GetCurrentAnimatorStateInfo(0).IsName("chtal_blinded_anim") && !_anim.GetCurrentAnimatorStateInfo(0).IsName("chtal_blindedloop_anim") && !_anim.GetCurrentAnimatorStateInfo(0).IsName("chtal_blind_recover_anim"))
+        if (_uninterruptable <= 0 && _moveForward.grounded && _npcid.state == State.normal && _blinded && !_anim.GetCurrentAnimatorStateInfo(0).IsName("chtal_blinded_anim") && !_anim.GetCurrentAnimatorStateInfo(0).IsName("chtal_blindedloop_anim") && !_anim.GetCurrentAnimatorStateInfo(0).IsName("chtal_blind_recover_anim"))
         {
             _anim.Play("chtal_blinded_anim");
             _audioSource.pitch = UnityEngine.Random.Range(BURN_INTERVAL, 1.2f);

@@ -166,7 +166,7 @@ public class InventoryController : MonoBehaviour
 
         // Checked on every pickup, not just the first; the unlock check keeps it from unlocking
         // twice.
-        if (changedItem.Type.MaxQuantityType == ItemType.MaxQuantityTypeEnum.SKIPPING_STONES && changedItem.Quantity >= 30 && !AchievementManager.CheckAchievementUnlocked("INVENTORY_STONES_30"))
+        if (changedItem.Type.MaxQuantityType == ItemType.CarryCategory.Stone && changedItem.Quantity >= 30 && !AchievementManager.CheckAchievementUnlocked("INVENTORY_STONES_30"))
         {
             AchievementManager.UnlockAchievement("INVENTORY_STONES_30");
         }

@@ -575,7 +575,7 @@ public class LamaraBossMainBrain : NPCBrain
 	{
 		// Sign gives -1 or 1 for the player's side of x = 0; with all set, num stays 0 and the
 		// side test is skipped.
-		int num = (!all) ? Mathf.RoundToInt(Mathf.Sign(this.PlayerReference.Transform.position.x)) : 0;
+		int num = (!all) ? Mathf.RoundToInt(Mathf.Sign(PlayerReference.Transform.position.x)) : 0;
 		for (int i = 0; i < this.ExtraHeads.Length; i++)
 		{
 			LamaraBossHead lamaraBossHead = this.ExtraHeads[i];

@@ -479,6 +479,7 @@ public class MapMenuController : MonoBehaviour, MenuController
     public enum DisplayMode
     {
         Standard,
-        Teleport
+        Teleport,
+        Cutscene
     }
 }

@@ -424,7 +424,7 @@ public class NPCAuraReactiveEnemyBrain : NPCBrain
     public override void HitByPip(GameObject target)
     {
         bool wasInvulnerable = Invulnerable;
-        AuraProjectile ap = PlayerReference.PipScript.CurrentAura;
+        PipAuraType ap = PlayerReference.PipScript.CurrentAura;
         // Invulnerability is raised just for this hit against a resisted aura, then restored.
         if(resists(ap.Affinity))
         {

@@ -24,7 +24,7 @@ public class NPCBigGrubBrain : NPCBrain
 	{
 		if (this.CurrentActionState == 1)
 		{
-			Vector2 point = this.PlayerReference.Transform.position;
+			Vector2 point = PlayerReference.Transform.position;
 			// Detection box starts at the grub, spans PlayerCheckDistance ahead and 2 units tall,
 			// from 1.5 below to 0.5 above its origin. With the default 5, facing right it covers
 			// x..x+5.

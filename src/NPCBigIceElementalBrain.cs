@@ -68,7 +68,7 @@ public class NPCBigIceElementalBrain : NPCBrain
 			{
 				this._actionChoice = 3;
 			}
-			else if (Mathf.Abs(this.PlayerReference.Transform.position.x - base.transform.position.x) < this.DistanceForBash.x && Mathf.Abs(this.PlayerReference.Transform.position.y - base.transform.position.y) < this.DistanceForBash.y)
+			else if (Mathf.Abs(PlayerReference.Transform.position.x - base.transform.position.x) < this.DistanceForBash.x && Mathf.Abs(PlayerReference.Transform.position.y - base.transform.position.y) < this.DistanceForBash.y)
 			{
 				this._actionChoice = 2;
 			}
@@ -450,7 +450,7 @@ public class NPCBigIceElementalBrain : NPCBrain
 
 	private void faceTowardPlayer()
 	{
-		this.faceDir(Mathf.RoundToInt(Mathf.Sign(this.PlayerReference.Transform.position.x - base.transform.position.x)));
+		this.faceDir(Mathf.RoundToInt(Mathf.Sign(PlayerReference.Transform.position.x - base.transform.position.x)));
 	}
 
 	private void faceDir(int dir)

@@ -83,9 +83,9 @@ public class NPCCarnivorousPlantBrain : NPCBrain
         // joint stretch ratio.
         _maxHoverCenterDist = Vector2.Distance(HoverPathCenter.position, AttackBase.position);
         _initialHoverCenterPos = HoverPathCenter.localPosition;
-        AddAction(hoverAction, NPCBrain.State.idle, HOVER);
-        AddAction(hoverAction, NPCBrain.State.chase, HOVER);
-        AddAction(attackAction, NPCBrain.State.chase, ATTACK);
+        AddAction(hoverAction, UNAWARE, HOVER);
+        AddAction(hoverAction, AWARE, HOVER);
+        AddAction(attackAction, AWARE, ATTACK);
     }
 
     protected override void Start()
@@ -116,7 +116,7 @@ public class NPCCarnivorousPlantBrain : NPCBrain
 
     protected override void ChooseAction()
     {
-        if (CurrentActionState == NPCBrain.State.idle)
+        if (CurrentActionState == UNAWARE)
         {
             base.ChooseAction();
             return;
@@ -206,12 +206,12 @@ public class NPCCarnivorousPlantBrain : NPCBrain
                 // toward the root, chase away from it.
                 if (_becomeAwareTimer.IsRunning)
                 {
-                    if (CurrentActionState == NPCBrain.State.idle)
+                    if (CurrentActionState == UNAWARE)
                         to = Vector2.MoveTowards(HoverTarget.position, AttackBase.position, (_becomeAwareTimer.Duration - _becomeAwareTimer.TimeRemaining) / _becomeAwareTimer.Duration * Vector2.Distance(AttackBase.position, HoverTarget.position));
                     else
                         to = Vector2.MoveTowards(AttackBase.position, HoverTarget.position, (_becomeAwareTimer.Duration - _becomeAwareTimer.TimeRemaining) / _becomeAwareTimer.Duration * Vector2.Distance(AttackBase.position, HoverTarget.position));
                 }
-                else if (CurrentActionState == NPCBrain.State.idle)
+                else if (CurrentActionState == UNAWARE)
                 {
                     to = AttackBase.position;
                 }
@@ -250,7 +250,7 @@ public class NPCCarnivorousPlantBrain : NPCBrain
 
             // Facing only tracks the player above idle; idle facing is set from AttackBase
             // elsewhere.
-            if (CurrentActionState > NPCBrain.State.idle)
+            if (CurrentActionState > UNAWARE)
             {
                 updateRotation(Quaternion.LookRotation(Vector3.forward, delta).eulerAngles.z);
             }
@@ -373,7 +373,7 @@ public class NPCCarnivorousPlantBrain : NPCBrain
     private void onFinishedBecomeAware()
     {
         // Awareness is confirmed only if the brain is still above idle when the blend finishes.
-        _aware = CurrentActionState > NPCBrain.State.idle;
+        _aware = CurrentActionState > UNAWARE;
         if (!_aware)
         {
             updateRotation(AttackBase.eulerAngles.z);

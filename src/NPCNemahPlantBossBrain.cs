@@ -1,5 +1,4 @@
 using UnityEngine;
-using Brains;
 
 /// <summary>
 /// Boss plant brain. The head travels along one path measured from AttackBase: first

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Brains;
 
 /// <summary>
 /// Small chaser. It walks toward the player until within TargetRange, backs away for a while after
@@ -61,11 +60,11 @@ public class NPCNibblerBrain : NPCBrain
 
         // Both the inactive and the active state register STAY and MOVE_AWAY, so backing off still
         // works while the creature is unaware.
-        AddAction(stayAction, INACTIVE, STAY);
-        AddAction(moveAwayAction, INACTIVE, MOVE_AWAY);
-        AddAction(moveTowardAction, ACTIVE, MOVE_TOWARD);
-        AddAction(stayAction, ACTIVE, STAY);
-        AddAction(moveAwayAction, ACTIVE, MOVE_AWAY);
+        AddAction(stayAction, UNAWARE, STAY);
+        AddAction(moveAwayAction, UNAWARE, MOVE_AWAY);
+        AddAction(moveTowardAction, AWARE, MOVE_TOWARD);
+        AddAction(stayAction, AWARE, STAY);
+        AddAction(moveAwayAction, AWARE, MOVE_AWAY);
     }
 
     private void moveTowardAction()
@@ -111,7 +110,7 @@ public class NPCNibblerBrain : NPCBrain
 
     protected override void ChooseAction()
     {
-        if (CurrentActionState == ACTIVE)
+        if (CurrentActionState == AWARE)
         {
             // Backing off overrides everything for at least BackOffMinimumTime. The timer restarts
             // each time the creature is triggered again.

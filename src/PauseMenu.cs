@@ -63,7 +63,7 @@ public class PauseMenu : MonoBehaviour {
 	void openPauseMenu(string tag) {
 		// During a cutscene shown in cutscene display mode, the options tag replaces whatever tag
 		// was requested.
-		tag = (GlobalStats.globstats.cutscene_is_ON && GameHudScreen.Instance.MapMenu.CurrentDisplayMode == HudMenu.MenuDisplayMode.CUTSCENE) ? OPTIONS_TAG : tag;
+		tag = (GlobalStats.globstats.cutscene_is_ON && GameHudScreen.Instance.MapMenu.CurrentDisplayMode == MapMenuController.DisplayMode.Cutscene) ? OPTIONS_TAG : tag;
 		PausePanel.gameObject.SetActive(true);
 		PausePanel.CurrentPauseTag = tag;
 		PausePanel.Show();

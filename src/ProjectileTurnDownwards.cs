@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityUtils;
 
 /// <summary>
 /// Once the delay has elapsed, a fired projectile either gets gravity switched on or is eased to

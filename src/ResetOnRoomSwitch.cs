@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityUtils;
 
 /// <summary>
 /// Keeps an object inside its room by moving it back to its spawn position and resetting it on room

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityUtils;
 using NaughtyAttributes;
 using SceneManager = UnityEngine.SceneManagement.SceneManager;
 

@@ -18,7 +18,7 @@ public class WolfmoleBossMinionSpawnController : MonoBehaviour, IPausable
     [SerializeField]
     private int _maxRealMinionsToSpawn = 8;
     [SerializeField]
-    private IntegerVector _numToSpawnOnRoarRange = IntegerVector.zero;
+    private IntegerVector _numToSpawnOnRoarRange = IntegerVector.Zero;
     [SerializeField]
     private Vector2 _timeBetweenRoarSpawnsRange = Vector2.zero;
     [SerializeField]

@@ -72,7 +72,7 @@ public class pickupcollider : MonoBehaviour
         if (item.Upgrade != null)
         {
             ShopData.ApplyUpgrade(item.Upgrade);
-            if (item.Upgrade.Type != UpgradeType.Type.HEALTH_DEFAULT
+            if (item.Upgrade.Type != UpgradeType.UpgradeCategory.None
                 && Inventory.FirstItemPickupCallback != null)
             {
                 Inventory.FirstItemPickupCallback(item.GetComponent<SpriteRenderer>().sprite);

@@ -1,5 +1,4 @@
 using System;
-using Gameplay.Props.Items;
 using UnityEngine;
 
 public class thrownitem : MonoBehaviour, IPausable, PipFood
