@@ -1,6 +1,6 @@
 using UnityEngine;
 using static Easing;
-using pip;
+using static pip;
 
 public class Firefly : MonoBehaviour, IPausable, PipFood
 {
