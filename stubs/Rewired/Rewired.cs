@@ -14,7 +14,7 @@
 // An action takes the strongest value of its bindings in the enabled maps; a button is pressed beyond 0.5. GetAxis is
 // not smoothed. Button timing runs on unscaled time: a short press is a hold of 0.25 s; repeating fires on the press,
 // after 0.4 s, then every 0.1 s. Input is sampled the first time it is asked for in a frame; a stick's previous value is
-// its value when last sampled.
+// its value when last sampled. After Engine.Reset (the clock goes back) input starts afresh from the default maps.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,10 +60,19 @@ namespace Rewired
 
 		internal static int ActionId(string name) { return Settings.Ids.TryGetValue(name, out int id) ? id : -1; }
 
-		/// <summary>Once a frame: notices a joystick going away and which controller was used last.</summary>
+		/// <summary>Once a frame: notices a joystick going away and which controller was used last. When the clock has gone
+		/// back (Engine.Reset wiped the world), input starts afresh: default maps, no last controller, no listeners.</summary>
 		internal static void Refresh()
 		{
 			if (_frame == Time.frameCount) return;
+			if (Time.frameCount < _frame)
+			{
+				_player?.Restore();
+				_axes.Clear();
+				LastActive = null;
+				_joystickConnected = false;
+				ControllerDisconnectedEvent = null;
+			}
 			_frame = Time.frameCount;
 			string[] joysticks = Input.GetJoystickNames();
 			if (joysticks.Length > 0) Joystick.name = joysticks[0];
@@ -252,6 +261,13 @@ namespace Rewired
 		internal Player()
 		{
 			controllers = new ControllerHelper();
+			Restore();
+		}
+
+		internal void Restore()
+		{
+			_tracks.Clear();
+			controllers.maps._maps.Clear();
 			foreach (ControllerMap m in ReInput.Settings.Maps) controllers.maps._maps.Add(m.Copy(m.enabled));
 		}
 
@@ -328,12 +344,13 @@ namespace Rewired
 				internal readonly List<ControllerMap> _maps = new List<ControllerMap>();
 				internal MapHelper() { }
 
-				public IEnumerable<ControllerMap> GetAllMaps() { return _maps; }
+				public IEnumerable<ControllerMap> GetAllMaps() { ReInput.Refresh(); return _maps; }
 
 				/// <summary>Loads the settings' default map for the category and layout (nothing if it has none), replacing the
 				/// player's map of that category and layout.</summary>
 				public void LoadMap(ControllerType controllerType, int controllerId, string categoryName, string layoutName, bool startEnabled)
 				{
+					ReInput.Refresh();
 					InputSettings s = ReInput.Settings;
 					int category = s.MapCategories.IndexOf(categoryName), layout = s.Layouts[(int)controllerType].IndexOf(layoutName);
 					Func<ControllerMap, bool> same = m => m.controllerType == controllerType && m.categoryId == category && m.layoutId == layout;
@@ -346,6 +363,7 @@ namespace Rewired
 
 				public int GetElementMapsWithAction(Controller controller, int actionId, bool skipDisabledMaps, List<ActionElementMap> results)
 				{
+					ReInput.Refresh();
 					results.Clear();
 					if (controller != null)
 						foreach (ControllerMap map in _maps)
