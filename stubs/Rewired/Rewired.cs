@@ -79,7 +79,7 @@ namespace Rewired
 			else if (_joystickConnected)
 			{
 				if (LastActive == Joystick) LastActive = null;
-				ControllerDisconnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(Joystick));
+				ControllerDisconnectedEvent?.Invoke(new ControllerStatusChangedEventArgs());
 			}
 			_joystickConnected = joysticks.Length > 0;
 			foreach (Controller c in new[] { Keyboard, Mouse, Joystick })
@@ -110,20 +110,14 @@ namespace Rewired
 	public sealed class InputAction
 	{
 		internal bool isButton;
-		public int id { get; internal set; }
-		public string name { get; internal set; }
+		internal int id;
+		internal string name;
 		public string descriptiveName { get; internal set; }
 		public string positiveDescriptiveName { get; internal set; }
 		public string negativeDescriptiveName { get; internal set; }
 	}
 
-	public sealed class ControllerStatusChangedEventArgs : EventArgs
-	{
-		internal ControllerStatusChangedEventArgs(Controller c) { name = c.name; controllerType = c.type; }
-		public string name { get; }
-		public int controllerId { get { return 0; } }
-		public ControllerType controllerType { get; }
-	}
+	public sealed class ControllerStatusChangedEventArgs : EventArgs { internal ControllerStatusChangedEventArgs() { } }
 
 	public class Controller
 	{
@@ -137,7 +131,6 @@ namespace Rewired
 			if (type == ControllerType.Joystick) _template = new GamepadTemplate(this);
 		}
 
-		public int id { get { return 0; } }
 		public string name { get; internal set; }
 		public ControllerType type { get; }
 
@@ -191,10 +184,10 @@ namespace Rewired
 			this.axisRange = axisRange;
 		}
 
+		internal readonly int actionId;
+		internal readonly ControllerType controllerType;
+		internal readonly AxisRange axisRange;
 		public int id { get; } = ++_nextId;
-		public int actionId { get; }
-		public ControllerType controllerType { get; }
-		public AxisRange axisRange { get; }
 		/// <summary>The bound key or pad element; setting it remaps the binding.</summary>
 		public int elementIdentifierId { get; set; }
 		public KeyCode keyCode { get { return controllerType == ControllerType.Joystick ? KeyCode.None : (KeyCode)elementIdentifierId; } }
