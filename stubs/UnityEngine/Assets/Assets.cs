@@ -57,5 +57,10 @@ namespace UnityEngine
 
 	public class Font : Object { }
 
-	public class Mesh : Object { }
+	public class Mesh : Object
+	{
+		public Vector3[] vertices { get; set; }
+		public Vector2[] uv { get; set; }
+		public int[] triangles { get; set; }
+	}
 }

@@ -20,6 +20,7 @@ namespace UnityEngine
 	public sealed class AudioListener : Behaviour
 	{
 		public AudioVelocityUpdateMode velocityUpdateMode { get; set; }
+		public static float volume { get; set; } = 1f;
 	}
 
 	public sealed class AudioSource : Behaviour
@@ -29,6 +30,7 @@ namespace UnityEngine
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
 		public bool playOnAwake { get; set; } = true;
+		public float spatialBlend { get; set; }
 		[NonSerialized] bool _playing;
 		[NonSerialized] float _time, _oneShotLeft;
 

@@ -9,7 +9,7 @@ namespace UnityEngine
 {
 	public enum Space { World = 0, Self = 1 }
 
-	public partial class Transform : Component
+	public partial class Transform : Component, IEnumerable
 	{
 		[NonSerialized] internal Transform _parent;
 		[NonSerialized] internal readonly List<Transform> _children = new List<Transform>();
@@ -35,6 +35,7 @@ namespace UnityEngine
 			set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 lossyScale { get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); } }
 
 		public Vector3 TransformPoint(Vector3 p)
@@ -66,6 +67,7 @@ namespace UnityEngine
 			if (index < 0 || index >= _children.Count) throw new UnityException("Transform child out of bounds");
 			return _children[index];
 		}
+		public IEnumerator GetEnumerator() { return _children.ToList().GetEnumerator(); }
 		public bool IsChildOf(Transform parent) { for (Transform t = this; t != null; t = t._parent) if (t == parent) return true; return false; }
 		public Transform Find(string n)
 		{

@@ -45,6 +45,11 @@ namespace UnityEngine
 			Vector3 v = Quaternion.Inverse(transform.rotation) * (position - transform.position);
 			return new Vector3(0.5f + v.x / (2f * orthographicSize * aspect), 0.5f + v.y / (2f * orthographicSize), v.z);
 		}
+		public Vector3 ViewportToWorldPoint(Vector3 position)
+		{
+			var v = new Vector3((position.x - 0.5f) * 2f * orthographicSize * aspect, (position.y - 0.5f) * 2f * orthographicSize, position.z);
+			return transform.position + transform.rotation * v;
+		}
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
 			Vector3 v = WorldToViewportPoint(position);

@@ -47,3 +47,11 @@ namespace UnityEngine
 		}
 	}
 }
+
+namespace UnityEngine
+{
+	public static class RectTransformUtility
+	{
+		public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) { return cam == null ? new Vector2(worldPoint.x, worldPoint.y) : (Vector2)cam.WorldToScreenPoint(worldPoint); }
+	}
+}

@@ -60,6 +60,8 @@ namespace UnityEngine.UI
 
 		/// <summary>Unity's rule: among the other active, interactable, navigable Selectables, the one whose centre lies
 		/// in that direction from this one's rect edge, scoring the distance along the direction over the squared distance.</summary>
+		public static Selectable[] allSelectablesArray { get { return FindObjectsOfType<Selectable>(); } }
+
 		public Selectable FindSelectable(Vector3 dir)
 		{
 			dir = dir.normalized;
