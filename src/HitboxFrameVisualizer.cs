@@ -6,7 +6,15 @@ using UnityEngine;
 /// </summary>
 public class HitboxFrameVisualizer : MonoBehaviour
 {
-    public HitboxFrame Data;
+    [SerializeField] private HitboxFrame _data = new HitboxFrame();
+    /// <summary>
+    /// A copy, so a caller may edit it (NPCDemonSnailBrain mirrors it) without moving the region.
+    /// </summary>
+    public HitboxFrame Data
+    {
+        get { return new HitboxFrame { Offset = _data.Offset, Size = _data.Size }; }
+        set { _data = value; }
+    }
     public Color GizmoColor = Color.red;
 
     private void OnDrawGizmos()

@@ -13,8 +13,9 @@
 //   19 DPadUp JoystickButton10   20 DPadRight JoystickButton11   21 DPadDown JoystickButton12   22 DPadLeft JoystickButton13
 // An action takes the strongest value of its bindings in the enabled maps; a button is pressed beyond 0.5. GetAxis is
 // not smoothed. Button timing runs on unscaled time: a short press is a hold of 0.25 s; repeating fires on the press,
-// after 0.4 s, then every 0.1 s. Input is sampled the first time it is asked for in a frame; a stick's previous value is
-// its value when last sampled. After Engine.Reset (the clock goes back) input starts afresh from the default maps.
+// after 0.4 s, then every 0.1 s. Each update loop keeps its own samples, as Rewired's Update and FixedUpdate loops do:
+// an element is sampled the first time it is asked for in a frame (in Update) or in a fixed step (in FixedUpdate), and
+// its previous value is its value when that loop last sampled it, so a press is "down" once in each loop. After Engine.Reset (the clock goes back) input starts afresh from the default maps.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,7 +48,7 @@ namespace Rewired
 		static Player _player;
 		static int _frame = -1;
 		static bool _joystickConnected;
-		static readonly Dictionary<string, (int frame, float now, float before)> _axes = new Dictionary<string, (int, float, float)>();
+		static readonly Dictionary<(string, bool), (int tick, float now, float before)> _samples = new Dictionary<(string, bool), (int, float, float)>();
 
 		public static PlayerHelper players { get; } = new PlayerHelper();
 		public static MappingHelper mapping { get; } = new MappingHelper();
@@ -68,7 +69,7 @@ namespace Rewired
 			if (Time.frameCount < _frame)
 			{
 				_player?.Restore();
-				_axes.Clear();
+				_samples.Clear();
 				LastActive = null;
 				_joystickConnected = false;
 				ControllerDisconnectedEvent = null;
@@ -87,10 +88,15 @@ namespace Rewired
 					LastActive = c;
 		}
 
-		/// <summary>A joystick axis now, or in the frame before (as last sampled).</summary>
-		internal static float Axis(string name, bool prev)
+		/// <summary>A joystick axis now, or when this update loop last sampled it.</summary>
+		internal static float Axis(string name, bool prev) { return Sample(name, prev, () => Input.GetAxisRaw(name)); }
+		internal static bool Key(KeyCode key, bool prev) { return Sample(key.ToString(), prev, () => Input.GetKey(key) ? 1f : 0f) > 0.5f; }
+
+		static float Sample(string element, bool prev, Func<float> read)
 		{
-			if (!_axes.TryGetValue(name, out var s) || s.frame != Time.frameCount) _axes[name] = s = (Time.frameCount, Input.GetAxisRaw(name), s.now);
+			bool fixedLoop = Time.inFixedTimeStep;
+			int tick = fixedLoop ? Mathf.RoundToInt(Time.fixedTime / Time.fixedDeltaTime) : Time.frameCount;
+			if (!_samples.TryGetValue((element, fixedLoop), out var s) || s.tick != tick) _samples[(element, fixedLoop)] = s = (tick, read(), s.now);
 			return prev ? s.before : s.now;
 		}
 
@@ -210,9 +216,7 @@ namespace Rewired
 				return axisRange == AxisRange.Positive ? Mathf.Max(v, 0f) : axisRange == AxisRange.Negative ? Mathf.Min(v, 0f) : v;
 			}
 			KeyCode k = controllerType == ControllerType.Joystick ? ReInput.Pad[elementIdentifierId].key : keyCode;
-			bool held = Input.GetKey(k);
-			if (prev) held = held ? !Input.GetKeyDown(k) : Input.GetKeyUp(k);
-			v = held ? 1f : 0f;
+			v = ReInput.Key(k, prev) ? 1f : 0f;
 			return axisRange == AxisRange.Negative ? -v : v;
 		}
 	}

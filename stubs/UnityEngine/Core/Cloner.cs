@@ -116,6 +116,28 @@ namespace UnityEngine
 			return t.IsSerializable && !t.IsGenericType || t.IsValueType && t.Namespace == "UnityEngine";
 		}
 
+		/// <summary>Unity's serializer leaves no serialized string, array, List or [Serializable] class null: a new
+		/// component or asset of the game's gets empty ones, as it would have from its (empty) serialized data.</summary>
+		internal static void FillSerialized(object o, int depth = 0)
+		{
+			if (depth > 7 || o.GetType().Assembly == StandIn) return;
+			foreach (FieldInfo f in SerializedFields(o.GetType()))
+			{
+				if (f.DeclaringType.Assembly == StandIn || f.GetValue(o) != null) continue;
+				Type t = f.FieldType;
+				object v = null;
+				if (t == typeof(string)) v = "";
+				else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
+				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
+				else if (t.IsClass && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+				{
+					v = Activator.CreateInstance(t);
+					FillSerialized(v, depth + 1);
+				}
+				if (v != null) f.SetValue(o, v);
+			}
+		}
+
 		static void CopyFields(object from, object to, Dictionary<object, object> map)
 		{
 			foreach (FieldInfo f in SerializedFields(from.GetType()))

@@ -119,6 +119,7 @@ namespace UnityEngine
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			var so = (ScriptableObject)Activator.CreateInstance(type, true);
+			Cloner.FillSerialized(so);
 			so.name = "";
 			Messages.Send(so, "Awake");
 			Messages.Send(so, "OnEnable");

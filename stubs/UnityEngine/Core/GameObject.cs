@@ -82,6 +82,7 @@ namespace UnityEngine
 				foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
 					if (t != null && GetComponent(t) == null && !t.IsAbstract) AddComponent(t);
 			var c = (Component)Activator.CreateInstance(type, true);
+			Cloner.FillSerialized(c);
 			AddInternal(c);
 			if (_live) Engine.ComponentAdded(c);
 			return c;
