@@ -1,0 +1,42 @@
+// Part of the start: a short text view of the screen, as a player would see it: the open screens (the ScreenState
+// stack), the selected item and the texts shown.
+using System.Collections.Generic;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class ScreenView
+{
+	public static string Describe()
+	{
+		var screens = new List<string>();
+		foreach (ScreenState root in Object.FindObjectsOfType<ScreenState>().Where(s => s.ParentScreen == null))
+			for (ScreenState s = root; s != null; s = s.ChildScreen) screens.Add(s.name);
+		GameObject selected = EventSystem.current == null ? null : EventSystem.current.currentSelectedGameObject;
+		string label = selected == null ? null : Texts(selected).FirstOrDefault();
+		return "-- frame " + Time.frameCount + " --\n" +
+			"Screens: " + string.Join(" > ", screens) + "\n" +
+			"Selected: " + (selected == null ? "none" : label ?? selected.name) + "\n" +
+			"Texts: " + string.Join(" | ", Object.FindObjectsOfType<Graphic>().Where(Shown).Select(Text).Where(t => !string.IsNullOrEmpty(t)));
+	}
+
+	static IEnumerable<string> Texts(GameObject go)
+	{
+		return go.GetComponentsInChildren<Graphic>().Where(Shown).Select(Text).Where(t => !string.IsNullOrEmpty(t));
+	}
+
+	static string Text(Graphic g) { return g is TMP_Text t ? t.text : g is Text u ? u.text : null; }
+
+	static bool Shown(Graphic g)
+	{
+		if (!g.isActiveAndEnabled || g.color.a <= 0f) return false;
+		for (Transform t = g.transform; t != null; t = t.parent)
+		{
+			CanvasGroup group = t.GetComponent<CanvasGroup>();
+			if (group != null && group.alpha <= 0f) return false;
+		}
+		return true;
+	}
+}
