@@ -15,10 +15,7 @@ namespace UnityEngine
 		static string _persistent = Path.Combine(Path.GetTempPath(), "unity-standin-data");
 		public static string persistentDataPath { get { return _persistent; } internal set { _persistent = value; } }
 		public static string streamingAssetsPath { get; internal set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-		public static string dataPath { get { return AppContext.BaseDirectory; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isFocused { get { return true; } }
 		public static bool runInBackground { get; set; }
 		public static RuntimePlatform platform
 		{
@@ -29,7 +26,6 @@ namespace UnityEngine
 		public static event LogCallback logMessageReceived;
 
 		public static void Quit() { Engine.RequestQuit(); }
-		public static void Quit(int exitCode) { Engine.RequestQuit(); }
 		public static void OpenURL(string url) { Engine.OpenedUrls.Add(url); }
 
 		internal static void Log(LogType type, string message, string stackTrace)
@@ -44,25 +40,16 @@ namespace UnityEngine
 	{
 		/// <summary>Stand-in switch: print log lines to the console (the start does; tests may not).</summary>
 		public static bool WriteToConsole = true;
-		public static bool isDebugBuild { get { return false; } }
 
 		public static void Log(object message) { Application.Log(LogType.Log, message?.ToString() ?? "Null", null); }
 		public static void Log(object message, Object context) { Log(message); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void LogWarning(object message) { Application.Log(LogType.Warning, message?.ToString() ?? "Null", null); }
 		public static void LogWarning(object message, Object context) { LogWarning(message); }
-		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
 		public static void LogError(object message) { Application.Log(LogType.Error, message?.ToString() ?? "Null", null); }
 		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 		public static void LogException(Exception exception) { Application.Log(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace); }
 		public static void LogException(Exception exception, Object context) { LogException(exception); }
-		public static void Assert(bool condition) { if (!condition) Application.Log(LogType.Assert, "Assertion failed", null); }
-		public static void Assert(bool condition, object message) { if (!condition) Application.Log(LogType.Assert, message?.ToString(), null); }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
-		public static void Break() { }
 	}
 }

@@ -64,7 +64,7 @@ namespace UnityEngine
 		static GameObject Shell(GameObject src, Dictionary<object, object> map, bool live, List<(Component, Component)> pairs)
 		{
 			var t = (Transform)Activator.CreateInstance(src.transform.GetType(), true);
-			var go = new GameObject(src.name, live, t) { tag = src.tag, layer = src.layer, isStatic = src.isStatic };
+			var go = new GameObject(src.name, live, t) { tag = src.tag, layer = src.layer };
 			SetActiveSelf(go, src.activeSelf);
 			map[src] = go;
 			map[src.transform] = t;

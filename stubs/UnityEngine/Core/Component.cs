@@ -21,7 +21,6 @@ namespace UnityEngine
 		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
 		public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
-		public bool TryGetComponent<T>(out T component) { return _gameObject.TryGetComponent(out component); }
 		public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
 		public void GetComponents<T>(List<T> results) { _gameObject.GetComponents(results); }
 		public Component[] GetComponents(Type type) { return _gameObject.GetComponents(type); }
@@ -35,6 +34,7 @@ namespace UnityEngine
 		public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
 		public T GetComponentInParent<T>(bool includeInactive) { return _gameObject.GetComponentInParent<T>(includeInactive); }
 		public Component GetComponentInParent(Type type) { return _gameObject.GetComponentInParent(type); }
+
 		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return _gameObject.GetComponentsInParent<T>(includeInactive); }
 
 		public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
@@ -45,7 +45,6 @@ namespace UnityEngine
 		public void BroadcastMessage(string methodName, object parameter) { _gameObject.BroadcastMessage(methodName, parameter); }
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { _gameObject.BroadcastMessage(methodName, parameter, options); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { _gameObject.BroadcastMessage(methodName, options); }
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _gameObject.SendMessageUpwards(methodName, value, options); }
 
 		/// <summary>Engine hooks for stand-in components that act on their own (Animator, AudioSource, ...).</summary>
 		internal virtual void EngineAwake() { }
@@ -77,8 +76,6 @@ namespace UnityEngine
 		[NonSerialized] internal readonly List<Coroutine> _coroutines = new List<Coroutine>();
 		[NonSerialized] internal readonly List<Engine.PendingInvoke> _invokes = new List<Engine.PendingInvoke>();
 
-		public bool useGUILayout { get; set; }
-		public static void print(object message) { Debug.Log(message); }
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
@@ -109,8 +106,6 @@ namespace UnityEngine
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { _invokes.Add(new Engine.PendingInvoke(methodName, Time.time + time, repeatRate)); }
 		public void CancelInvoke() { _invokes.Clear(); }
 		public void CancelInvoke(string methodName) { _invokes.RemoveAll(i => i.Method == methodName); }
-		public bool IsInvoking() { return _invokes.Count > 0; }
-		public bool IsInvoking(string methodName) { return _invokes.Any(i => i.Method == methodName); }
 	}
 
 	public class ScriptableObject : Object

@@ -50,10 +50,9 @@ namespace UnityEngine
 			PlayerPrefs.Reload();
 		}
 
-		/// <summary>Host input: holds or releases a key (or mouse / joystick button), sets a named axis or the mouse.</summary>
+		/// <summary>Host input: holds or releases a key (or mouse / joystick button), or sets a named axis.</summary>
 		public static void SetKey(KeyCode key, bool down) { Input.Set(key, down); }
 		public static void SetAxis(string axisName, float value) { Input.SetAxis(axisName, value); }
-		public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }
 
 		internal static void Register(GameObject go) { _objects.Add(go); }
 		internal static IEnumerable<GameObject> LiveObjects() { return _objects.Where(g => !g._destroyed).ToList(); }

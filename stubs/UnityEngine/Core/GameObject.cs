@@ -46,7 +46,6 @@ namespace UnityEngine
 		public Transform transform { get { return (Transform)_components[0]; } }
 		public string tag { get { return _tag; } set { _tag = value; } }
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
 		public Scene scene { get { return transform.root.gameObject._scene; } }
 		public bool activeSelf { get { return _activeSelf; } }
 		public bool activeInHierarchy
@@ -101,7 +100,6 @@ namespace UnityEngine
 				if (!c._destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
 			return null;
 		}
-		public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null && !(component is Object o && o == null); }
 		public T[] GetComponents<T>() { return _components.Where(c => !c._destroyed).OfType<T>().ToArray(); }
 		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 		public Component[] GetComponents(Type type) { return _components.Where(c => !c._destroyed && type.IsInstanceOfType(c)).ToArray(); }
@@ -129,6 +127,7 @@ namespace UnityEngine
 				}
 			return null;
 		}
+
 		public T[] GetComponentsInParent<T>(bool includeInactive = false)
 		{
 			var list = new List<T>();
@@ -165,13 +164,6 @@ namespace UnityEngine
 			if (!any && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool any = false;
-			for (Transform t = transform; t != null; t = t.parent) any |= t.gameObject.Deliver(methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
 
 		bool Deliver(string methodName, object value)
 		{
@@ -202,8 +194,5 @@ namespace UnityEngine
 			}
 			return Engine.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag) { return Engine.LiveObjects().FirstOrDefault(g => g._tag == tag && g.activeInHierarchy); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.LiveObjects().Where(g => g._tag == tag && g.activeInHierarchy).ToArray(); }
 	}
 }

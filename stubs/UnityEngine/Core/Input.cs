@@ -13,17 +13,10 @@ namespace UnityEngine
 		internal static void Set(KeyCode key, bool down) { if (down) _held.Add(key); else _held.Remove(key); }
 		internal static void SetAxis(string name, float value) { _axes[name] = value; }
 		internal static void EndFrame() { _heldLastFrame.Clear(); _heldLastFrame.UnionWith(_held); }
-		internal static void ResetAll() { _held.Clear(); _heldLastFrame.Clear(); _axes.Clear(); mousePosition = Vector3.zero; }
+		internal static void ResetAll() { _held.Clear(); _heldLastFrame.Clear(); _axes.Clear(); }
 
 		public static bool GetKey(KeyCode key) { return _held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return _held.Contains(key) && !_heldLastFrame.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return !_held.Contains(key) && _heldLastFrame.Contains(key); }
-		public static bool anyKey { get { return _held.Count > 0; } }
-		public static bool anyKeyDown { get { return _held.Any(k => !_heldLastFrame.Contains(k)); } }
-		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-		public static Vector3 mousePosition { get; internal set; }
 		/// <summary>A named axis (e.g. "Mouse X", or a joystick axis such as "Joystick1Axis1") as the host set it.</summary>
 		public static float GetAxisRaw(string axisName) { return _axes.TryGetValue(axisName, out float v) ? v : 0f; }
 		public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }

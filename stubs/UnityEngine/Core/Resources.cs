@@ -42,7 +42,5 @@ namespace UnityEngine
 			return _builders.Keys.Where(k => prefix.Length == 0 || k == prefix || k.StartsWith(prefix + "/")).OrderBy(k => k)
 				.Select(k => As(Get(k), systemTypeInstance)).Where(o => o != null).ToArray();
 		}
-		public static void UnloadAsset(Object assetToUnload) { }
-		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
 	}
 }

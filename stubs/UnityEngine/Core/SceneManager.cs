@@ -16,8 +16,6 @@ namespace UnityEngine.SceneManagement
 		public string name { get { return Data?.Name; } }
 		public string path { get { return Data == null ? null : "Assets/Scenes/" + Data.Name + ".unity"; } }
 		public bool isLoaded { get { return Data != null && Data.Loaded; } }
-		public int buildIndex { get { return Data == null ? -1 : SceneManager.BuildIndex(Data.Name); } }
-		public int rootCount { get { return GetRootGameObjects().Length; } }
 		public bool IsValid() { return Data != null; }
 		public GameObject[] GetRootGameObjects()
 		{
@@ -46,8 +44,6 @@ namespace UnityEngine.SceneManagement
 		static bool _isBuilding;
 
 		public static event Action<Scene, LoadSceneMode> sceneLoaded;
-		public static event Action<Scene> sceneUnloaded;
-		public static event Action<Scene, Scene> activeSceneChanged;
 
 		internal static void Register(string name, Action build)
 		{
@@ -55,7 +51,6 @@ namespace UnityEngine.SceneManagement
 			_builders[name] = build;
 		}
 		internal static SceneData Data(int handle) { return _scenes.TryGetValue(handle, out SceneData d) ? d : null; }
-		internal static int BuildIndex(string name) { return _buildOrder.IndexOf(name); }
 
 		static Scene NewScene(string name)
 		{
@@ -88,25 +83,12 @@ namespace UnityEngine.SceneManagement
 		}
 
 		public static int sceneCount { get { return _loaded.Count; } }
-		public static int sceneCountInBuildSettings { get { return _buildOrder.Count; } }
 		public static Scene GetActiveScene() { return SceneForNewObjects; }
-		public static bool SetActiveScene(Scene scene)
-		{
-			if (!scene.isLoaded) return false;
-			Scene old = _active;
-			_active = scene;
-			activeSceneChanged?.Invoke(old, scene);
-			return true;
-		}
 		public static Scene GetSceneAt(int index) { return new Scene { _handle = _loaded[index].Handle }; }
 		public static Scene GetSceneByName(string name)
 		{
 			SceneData d = _loaded.FirstOrDefault(s => s.Name == name);
 			return d == null ? default : new Scene { _handle = d.Handle };
-		}
-		public static Scene GetSceneByBuildIndex(int buildIndex)
-		{
-			return buildIndex >= 0 && buildIndex < _buildOrder.Count ? GetSceneByName(_buildOrder[buildIndex]) : default;
 		}
 		public static void MoveGameObjectToScene(GameObject go, Scene scene)
 		{
@@ -126,10 +108,6 @@ namespace UnityEngine.SceneManagement
 		public static void LoadScene(string sceneName, LoadSceneMode mode)
 		{
 			if (Known(sceneName)) _pending.Add((sceneName, mode, null));
-		}
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-		{
-			LoadScene(sceneBuildIndex >= 0 && sceneBuildIndex < _buildOrder.Count ? _buildOrder[sceneBuildIndex] : null, mode);
 		}
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
@@ -169,7 +147,6 @@ namespace UnityEngine.SceneManagement
 			d.Loaded = false;
 			_loaded.Remove(d);
 			if (_active == s) _active = _loaded.Count > 0 ? new Scene { _handle = _loaded[0].Handle } : default;
-			sceneUnloaded?.Invoke(s);
 		}
 
 		static void Load(string name, LoadSceneMode mode)
@@ -179,10 +156,7 @@ namespace UnityEngine.SceneManagement
 			Scene scene = NewScene(name);
 			if (mode == LoadSceneMode.Single)
 			{
-				Scene old = _active;
 				_active = scene;
-				Time._levelLoadTime = Time._time;
-				activeSceneChanged?.Invoke(old, scene);
 			}
 			_building = scene;
 			_isBuilding = true;

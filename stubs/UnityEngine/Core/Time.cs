@@ -3,7 +3,7 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		internal static float _time, _fixedTime, _deltaTime, _unscaledTime, _unscaledDeltaTime, _fixedUnscaledTime;
+		internal static float _time, _fixedTime, _deltaTime, _unscaledTime, _unscaledDeltaTime;
 		internal static bool _inFixed;
 
 		public static float time { get { return _inFixed ? _fixedTime : _time; } }
@@ -11,17 +11,13 @@ namespace UnityEngine
 		public static float unscaledTime { get { return _unscaledTime; } }
 		public static float unscaledDeltaTime { get { return _inFixed ? fixedUnscaledDeltaTime : _unscaledDeltaTime; } }
 		public static float fixedTime { get { return _fixedTime; } }
-		public static float fixedUnscaledTime { get { return _fixedUnscaledTime; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float fixedUnscaledDeltaTime { get { return timeScale > 0f ? fixedDeltaTime / timeScale : fixedDeltaTime; } }
 		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
 		public static float realtimeSinceStartup { get { return _unscaledTime; } }
-		public static float timeSinceLevelLoad { get { return _time - _levelLoadTime; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static bool inFixedTimeStep { get { return _inFixed; } }
-		internal static float _levelLoadTime;
 
 		internal static void BeginFrame(float delta)
 		{
@@ -35,7 +31,6 @@ namespace UnityEngine
 		internal static void BeginFixedStep()
 		{
 			_fixedTime += fixedDeltaTime;
-			_fixedUnscaledTime += fixedUnscaledDeltaTime;
 			_inFixed = true;
 		}
 
@@ -43,7 +38,7 @@ namespace UnityEngine
 
 		internal static void ResetClock()
 		{
-			_time = _fixedTime = _deltaTime = _unscaledTime = _unscaledDeltaTime = _fixedUnscaledTime = _levelLoadTime = 0f;
+			_time = _fixedTime = _deltaTime = _unscaledTime = _unscaledDeltaTime = 0f;
 			_inFixed = false;
 			frameCount = 0;
 			timeScale = 1f;
