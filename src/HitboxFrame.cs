@@ -3,10 +3,10 @@ using UnityEngine;
 
 /// <summary>
 /// A box given by its centre Offset from an origin and its full Size, as collider data or as a
-/// region to test points against.
+/// region to test points against. It is a struct: copies are edited freely.
 /// </summary>
 [Serializable]
-public class HitboxFrame
+public struct HitboxFrame
 {
     public Vector2 Offset;
     public Vector2 Size;

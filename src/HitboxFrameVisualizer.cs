@@ -6,15 +6,7 @@ using UnityEngine;
 /// </summary>
 public class HitboxFrameVisualizer : MonoBehaviour
 {
-    [SerializeField] private HitboxFrame _data = new HitboxFrame();
-    /// <summary>
-    /// A copy, so a caller may edit it (NPCDemonSnailBrain mirrors it) without moving the region.
-    /// </summary>
-    public HitboxFrame Data
-    {
-        get { return new HitboxFrame { Offset = _data.Offset, Size = _data.Size }; }
-        set { _data = value; }
-    }
+    public HitboxFrame Data;
     public Color GizmoColor = Color.red;
 
     private void OnDrawGizmos()

@@ -15,7 +15,7 @@ public class WolfmoleMinionSpawnPoint : MonoBehaviour
     [SerializeField]
     private Cutscene_starter _realMinionSpawnScene = null;
     [SerializeField]
-    private HitboxFrame _playerCloseRegion = null;
+    private HitboxFrame _playerCloseRegion;
     [SerializeField]
     private bool _allowAutoSpawn = false;
     [SerializeField]
