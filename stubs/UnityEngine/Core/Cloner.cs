@@ -23,7 +23,7 @@ namespace UnityEngine
 			if (srcGo == null)
 			{
 				var map0 = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-				Object copy = (Object)CopyObject(original, map0, true);
+				Object copy = (Object)CopyObject(original, map0);
 				copy.name = original.name + "(Clone)";
 				return copy;
 			}
@@ -65,7 +65,7 @@ namespace UnityEngine
 		{
 			var t = (Transform)Activator.CreateInstance(src.transform.GetType(), true);
 			var go = new GameObject(src.name, live, t) { tag = src.tag, layer = src.layer };
-			SetActiveSelf(go, src.activeSelf);
+			go._activeSelf = src.activeSelf;
 			map[src] = go;
 			map[src.transform] = t;
 			pairs.Add((src.transform, t));
@@ -85,9 +85,6 @@ namespace UnityEngine
 			}
 			return go;
 		}
-
-		static readonly FieldInfo ActiveSelfField = typeof(GameObject).GetField("_activeSelf", BindingFlags.Instance | BindingFlags.NonPublic);
-		static void SetActiveSelf(GameObject go, bool value) { ActiveSelfField.SetValue(go, value); }
 
 		/// <summary>The fields Unity would serialize: for the stand-in's own types every field not marked [NonSerialized];
 		/// for the game's types public or [SerializeField] fields that are not static, readonly or [NonSerialized].</summary>
@@ -178,11 +175,11 @@ namespace UnityEngine
 				return copy;
 			}
 			if (!standIn && !Serializable(t)) return null;
-			return CopyObject(value, map, false);
+			return CopyObject(value, map);
 		}
 
 		/// <summary>A new instance of the value's type (its constructor runs, as Unity's does) with the serialized fields copied.</summary>
-		static object CopyObject(object value, Dictionary<object, object> map, bool isRoot)
+		static object CopyObject(object value, Dictionary<object, object> map)
 		{
 			Type t = value.GetType();
 			object copy;

@@ -90,7 +90,7 @@ namespace UnityEngine
 		Coroutine _child;
 		readonly List<Coroutine> _waiters = new List<Coroutine>();
 
-		internal static Coroutine Begin(MonoBehaviour owner, IEnumerator routine, Coroutine parent)
+		internal static Coroutine Begin(MonoBehaviour owner, IEnumerator routine)
 		{
 			var c = new Coroutine { _owner = owner, _routine = routine };
 			owner._coroutines.Add(c);
@@ -111,7 +111,7 @@ namespace UnityEngine
 				_yieldPass = Engine.UpdatePass;
 				if (y is IEnumerator nested && !(y is CustomYieldInstruction))
 				{
-					Coroutine child = Begin(_owner, nested, this);
+					Coroutine child = Begin(_owner, nested);
 					if (child._done) continue;
 					_child = child;
 					y = child;

@@ -16,7 +16,7 @@ namespace UnityEngine
 		public static readonly List<string> OpenedUrls = new List<string>();
 
 		static readonly List<GameObject> _objects = new List<GameObject>();
-		static readonly List<(Object obj, float time, int frame)> _pendingDestroys = new List<(Object, float, int)>();
+		static readonly List<(Object obj, float time)> _pendingDestroys = new List<(Object, float)>();
 		static int _prefabDepth, _deferWake;
 		internal static int UpdatePass;
 
@@ -93,12 +93,15 @@ namespace UnityEngine
 
 		static void Sleep(Component c)
 		{
-			if (c is Behaviour b && b._enableCalled)
-			{
-				b._enableCalled = false;
-				if (b is MonoBehaviour) Messages.Send(b, "OnDisable");
-			}
+			if (c is Behaviour b) Disable(b);
 			if (c is MonoBehaviour mb) mb.StopAllCoroutines();
+		}
+
+		static void Disable(Behaviour b)
+		{
+			if (!b._enableCalled) return;
+			b._enableCalled = false;
+			if (b is MonoBehaviour) Messages.Send(b, "OnDisable");
 		}
 
 		internal static List<(GameObject go, bool active)> ActiveStates(GameObject root)
@@ -136,16 +139,12 @@ namespace UnityEngine
 			GameObject go = b.gameObject;
 			if (go == null || !go._live || !go.activeInHierarchy || _deferWake > 0) return;
 			if (b.enabled) Wake(b);
-			else if (b._enableCalled)
-			{
-				b._enableCalled = false;
-				if (b is MonoBehaviour) Messages.Send(b, "OnDisable");
-			}
+			else Disable(b);
 		}
 
 		internal static void ScheduleDestroy(Object obj, float t)
 		{
-			_pendingDestroys.Add((obj, t > 0f ? Time.time + t : float.NegativeInfinity, Time.frameCount));
+			_pendingDestroys.Add((obj, t > 0f ? Time.time + t : float.NegativeInfinity));
 		}
 
 		internal static void DestroyNow(Object obj)
@@ -212,10 +211,20 @@ namespace UnityEngine
 			}
 		}
 
-		static void Each(string message, Func<MonoBehaviour, bool> filter)
+		/// <summary>Sends a frame message to every started, active and enabled behaviour.</summary>
+		static void Each(string message)
 		{
 			foreach (MonoBehaviour mb in Behaviours(true).ToList())
-				if (!mb._destroyed && mb.isActiveAndEnabled && filter(mb)) Messages.Send(mb, message);
+				if (!mb._destroyed && mb.isActiveAndEnabled && mb._started) Messages.Send(mb, message);
+		}
+
+		/// <summary>Runs an engine hook on every component of an active object that is not a disabled behaviour.</summary>
+		static void EachComponent(Action<Component> hook)
+		{
+			foreach (GameObject g in LiveObjects())
+				if (g.activeInHierarchy)
+					foreach (Component c in g._components.ToArray())
+						if (!c._destroyed && (!(c is Behaviour b) || b.enabled)) hook(c);
 		}
 
 		static void RunCoroutines(Coroutine.Phase phase)
@@ -245,21 +254,17 @@ namespace UnityEngine
 			while (Time._fixedTime + Time.fixedDeltaTime <= Time._time && Time.timeScale > 0f)
 			{
 				Time.BeginFixedStep();
-				Each("FixedUpdate", mb => mb._started);
-				foreach (GameObject g in LiveObjects())
-					if (g.activeInHierarchy)
-						foreach (Component c in g._components.ToArray()) if (!(c is Behaviour b) || b.enabled) c.EngineFixedUpdate();
+				Each("FixedUpdate");
+				EachComponent(c => c.EngineFixedUpdate());
 				RunCoroutines(Coroutine.Phase.Fixed);
 				Time.EndFixedStep();
 			}
 			UpdatePass++;
-			Each("Update", mb => mb._started);
+			Each("Update");
 			RunCoroutines(Coroutine.Phase.Update);
 			RunInvokes();
-			foreach (GameObject g in LiveObjects())
-				if (g.activeInHierarchy)
-					foreach (Component c in g._components.ToArray()) if (!c._destroyed && (!(c is Behaviour b) || b.enabled)) c.EngineUpdate();
-			Each("LateUpdate", mb => mb._started);
+			EachComponent(c => c.EngineUpdate());
+			Each("LateUpdate");
 			RunCoroutines(Coroutine.Phase.EndOfFrame);
 			foreach (var d in _pendingDestroys.ToList())
 				if (d.time <= Time.time)

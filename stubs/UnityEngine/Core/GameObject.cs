@@ -15,7 +15,7 @@ namespace UnityEngine
 		[NonSerialized] internal readonly List<Component> _components = new List<Component>();
 		[NonSerialized] internal bool _live;
 		[NonSerialized] internal Scene _scene;
-		bool _activeSelf = true;
+		internal bool _activeSelf = true;
 		string _tag = "Untagged";
 
 		public GameObject() : this("New Game Object") { }
