@@ -26,7 +26,6 @@ public class Cutscene_Flashback : CutsceneBehavior, IPausable
     {
         base.Awake();
         _gameSavedText = GetComponent<SaveGameText>();
-        // The timer ignores timescale so the load still happens while the game is paused.
         _sceneLoadTimer = new Timer(SceneLoadDelay, loops: false, startsImmediately: false, callback: onSceneLoad);
     }
 

@@ -38,7 +38,7 @@ public class PauseHandler : MonoBehaviour
 	{
 		if (_pausedLayers == 0)
 			return;
-		_pausedLayers = _pausedLayers > (uint)group ? _pausedLayers - (uint)group : 0;
+		_pausedLayers = _pausedLayers.Approach(0, (uint)group);
 		if (_pausedLayers != 0)
 			return;
 		foreach (Behaviour b in _disabled)

@@ -32,7 +32,7 @@ public class ProjectileExplodeOnHit : MonoBehaviour, IPausable
 
     private void hit(GameObject other)
     {
-        if (_exploded || (ExplodeOnLayers.value & (1 << other.layer)) == 0)
+        if (_exploded || !ExplodeOnLayers.ContainsLayer(other.layer))
             return;
 
         _exploded = true;

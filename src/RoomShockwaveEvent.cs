@@ -1,6 +1,7 @@
 using UnityEngine;
+using Event = EventNotifier.Event;
 
-public class RoomShockwaveEvent : EventNotifier.Event
+public class RoomShockwaveEvent : Event
 {
 	/// <summary>
 	/// Event name used to identify a room-wide shockwave; carries the damage and the object that

@@ -29,7 +29,7 @@ public class Switch : MonoBehaviour
             Animator.SetBool(OnAnimParam, true);
         for (int i = 0; i < Targets.Length; i++)
             Targets[i].ToggleIfNecessary(true, animate);
-        if (!GlobalSwitchName.IsEmpty())
+        if (!GlobalSwitchName.IsEmpty() && !GlobalStats.GetSwitchState(GlobalSwitchName))
             GlobalStats.SetSwitchState(GlobalSwitchName, true, gameObject);
     }
 }

@@ -24,7 +24,7 @@ public class wind : MonoBehaviour, IPausable
     private void OnTriggerStay2D(Collider2D target)
     {
         Rigidbody2D body = target.attachedRigidbody;
-        if (enabled && body != null && !body.isKinematic && (AffectedLayers.value & (1 << target.gameObject.layer)) != 0)
+        if (enabled && body != null && !body.isKinematic && AffectedLayers.ContainsLayer(target.gameObject.layer))
             body.AddForce(Force);
     }
 }
