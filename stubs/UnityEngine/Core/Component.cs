@@ -48,6 +48,7 @@ namespace UnityEngine
 
 		/// <summary>Engine hooks for stand-in components that act on their own (Animator, AudioSource, ...).</summary>
 		internal virtual void EngineAwake() { }
+		internal virtual void EngineEnable() { }
 		internal virtual void EngineUpdate() { }
 		internal virtual void EngineFixedUpdate() { }
 	}

@@ -87,6 +87,7 @@ namespace UnityEngine
 			if (c is Behaviour b && b.enabled && !b._enableCalled && !c._destroyed && c.gameObject.activeInHierarchy)
 			{
 				b._enableCalled = true;
+				b.EngineEnable();
 				if (b is MonoBehaviour) Messages.Send(b, "OnEnable");
 			}
 		}

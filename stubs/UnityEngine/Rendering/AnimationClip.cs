@@ -1,5 +1,5 @@
 // Stand-in for Unity's AnimationClip, AnimationEvent and the legacy Animation component (the engine is not here): a
-// clip is data (name, length, looping, events); nothing is sampled, but events reach the GameObject as Unity sends them.
+// clip is data (name, length, events); nothing is sampled, but events reach the GameObject as Unity sends them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,42 +34,20 @@ namespace UnityEngine
 
 		/// <summary>Seconds (settable here: Unity reads it from the clip's keys).</summary>
 		public float length { get; set; } = 1f;
-		/// <summary>Settable here: Unity reads it from the clip's settings.</summary>
-		public bool isLooping { get; set; }
 		public AnimationEvent[] events { get { return _events.ToArray(); } set { _events = value.OrderBy(e => e.time).ToList(); } }
 		public void AddEvent(AnimationEvent evt) { _events.Add(evt); _events = _events.OrderBy(e => e.time).ToList(); }
 
 		/// <summary>The events a playback from time <paramref name="from"/> (excluded) to <paramref name="to"/> passes.</summary>
-		internal IEnumerable<AnimationEvent> EventsBetween(float from, float to)
-		{
-			float len = length > 0f ? length : 1f;
-			for (int k = isLooping ? Math.Max(0, (int)Math.Floor(from / len)) : 0; k * len <= to && (k == 0 || isLooping); k++)
-				foreach (AnimationEvent e in _events)
-					if (k * len + e.time > from && k * len + e.time <= to) yield return e;
-		}
+		internal IEnumerable<AnimationEvent> EventsBetween(float from, float to) { return _events.Where(e => e.time > from && e.time <= to); }
 	}
 
 	public class Animation : Behaviour
 	{
 		public AnimationClip clip { get; set; }
-		public bool playAutomatically { get; set; } = true;
 		[NonSerialized] bool _playing;
-		[NonSerialized] float _time;
 
 		public bool isPlaying { get { return _playing; } }
-		public bool Play() { if (clip == null) return false; _playing = true; _time = -1e-5f; return true; }
+		public bool Play() { _playing = clip != null; return _playing; }
 		public void Stop() { _playing = false; }
-
-		internal override void EngineAwake() { if (playAutomatically) Play(); }
-
-		internal override void EngineUpdate()
-		{
-			if (!_playing || clip == null) return;
-			float from = _time;
-			_time += Time.deltaTime;
-			foreach (AnimationEvent e in clip.EventsBetween(from, _time).ToList())
-				if (_playing && this) e.SendTo(gameObject);
-			if (!clip.isLooping && _time >= clip.length) _playing = false;
-		}
 	}
 }

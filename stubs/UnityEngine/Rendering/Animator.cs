@@ -7,22 +7,28 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
-
 	/// <summary>The controller asset. Its states are its clips, by name (Unity keeps a state graph in the asset); the
-	/// other fields are the stand-in's way to give the rest of that graph as data.</summary>
+	/// first clip's state plays when the Animator starts, and a trigger leads to the state named like it.</summary>
 	public class RuntimeAnimatorController : Object
 	{
-		public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
-		/// <summary>Stand-in only: the state played when the Animator starts (default: the first clip's).</summary>
-		public string defaultState;
-		/// <summary>Stand-in only: trigger name to the state it leads to from any state. A trigger with no entry leads
-		/// to the state named like it.</summary>
-		public Dictionary<string, string> triggerTransitions = new Dictionary<string, string>();
+		AnimationClip[] _clips = new AnimationClip[0];
+		[NonSerialized] Dictionary<int, AnimationClip> _byHash;
+
+		public AnimationClip[] animationClips { get { return _clips; } set { _clips = value; _byHash = null; } }
 		/// <summary>Stand-in only: the StateMachineBehaviours on each state (each Animator gets its own copies).</summary>
 		public Dictionary<string, StateMachineBehaviour[]> stateBehaviours = new Dictionary<string, StateMachineBehaviour[]>();
 
-		internal AnimationClip Clip(int hash) { return animationClips.FirstOrDefault(c => c != null && (Animator.StringToHash(c.name) == hash || Animator.StringToHash("Base Layer." + c.name) == hash)); }
+		/// <summary>The clip of the state with that short or full-path hash.</summary>
+		internal AnimationClip Clip(int hash)
+		{
+			if (_byHash == null)
+			{
+				_byHash = new Dictionary<int, AnimationClip>();
+				foreach (AnimationClip c in _clips.Where(c => c != null).Reverse())
+					_byHash[Animator.StringToHash(c.name)] = _byHash[Animator.StringToHash("Base Layer." + c.name)] = c;
+			}
+			return _byHash.TryGetValue(hash, out AnimationClip clip) ? clip : null;
+		}
 	}
 
 	public class AnimatorOverrideController : RuntimeAnimatorController { }
@@ -39,8 +45,6 @@ namespace UnityEngine
 		internal float _time, _length;
 
 		public bool IsName(string name) { int h = Animator.StringToHash(name); return h == _hash || h == _fullHash; }
-		public int shortNameHash { get { return _hash; } }
-		public int fullPathHash { get { return _fullHash; } }
 		public float normalizedTime { get { return _length > 0f ? _time / _length : 0f; } }
 		public float length { get { return _length; } }
 	}
@@ -49,12 +53,11 @@ namespace UnityEngine
 	{
 		RuntimeAnimatorController _controller;
 		public float speed { get; set; } = 1f;
-		public AnimatorUpdateMode updateMode { get; set; }
 
 		[NonSerialized] readonly Dictionary<int, float> _params = new Dictionary<int, float>();
 		[NonSerialized] readonly HashSet<int> _triggers = new HashSet<int>();
 		[NonSerialized] readonly Dictionary<StateMachineBehaviour, StateMachineBehaviour> _behaviours = new Dictionary<StateMachineBehaviour, StateMachineBehaviour>();
-		[NonSerialized] int _state, _fullState, _version, _lastPass = int.MinValue;
+		[NonSerialized] int _state, _fullState, _version;
 		[NonSerialized] string _stateName;
 		[NonSerialized] AnimationClip _clip;
 		[NonSerialized] float _time, _fired;
@@ -76,14 +79,8 @@ namespace UnityEngine
 			return (int)~c;
 		}
 
-		/// <summary>Unity resets an Animator's state and parameters when it is enabled again: the first call after a
-		/// frame it was not updated in (it was inactive or disabled) does that.</summary>
-		void Sync()
-		{
-			if (_lastPass >= Engine.UpdatePass - 1 || !isActiveAndEnabled) return;
-			_lastPass = Engine.UpdatePass;
-			Rebind();
-		}
+		/// <summary>Unity resets an Animator's state and parameters each time it is enabled.</summary>
+		internal override void EngineEnable() { Rebind(); }
 
 		/// <summary>Back to the controller's defaults: parameters cleared, the default state from its start.</summary>
 		public void Rebind()
@@ -95,37 +92,34 @@ namespace UnityEngine
 			_stateName = null;
 			_clip = null;
 			if (_controller == null) return;
-			string first = _controller.defaultState ?? _controller.animationClips.FirstOrDefault(c => c != null)?.name;
+			string first = _controller.animationClips.FirstOrDefault(c => c != null)?.name;
 			if (first != null) Enter(first, StringToHash(first), 0f);
 		}
 
 		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
-		public void SetBool(int id, bool value) { Sync(); _params[id] = value ? 1f : 0f; }
+		public void SetBool(int id, bool value) { _params[id] = value ? 1f : 0f; }
 		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-		public bool GetBool(int id) { Sync(); return _params.TryGetValue(id, out float v) && v != 0f; }
+		public bool GetBool(int id) { return _params.TryGetValue(id, out float v) && v != 0f; }
 		public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
-		public void SetFloat(int id, float value) { Sync(); _params[id] = value; }
+		public void SetFloat(int id, float value) { _params[id] = value; }
 		public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-		public float GetFloat(int id) { Sync(); return _params.TryGetValue(id, out float v) ? v : 0f; }
+		public float GetFloat(int id) { return _params.TryGetValue(id, out float v) ? v : 0f; }
 		public void SetInteger(string name, int value) { SetFloat(StringToHash(name), value); }
 		public void SetInteger(int id, int value) { SetFloat(id, value); }
-		public int GetInteger(string name) { return (int)GetFloat(StringToHash(name)); }
-		public int GetInteger(int id) { return (int)GetFloat(id); }
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
-		public void SetTrigger(int id) { Sync(); _triggers.Add(id); }
+		public void SetTrigger(int id) { _triggers.Add(id); }
 		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
-		public void ResetTrigger(int id) { Sync(); _triggers.Remove(id); }
+		public void ResetTrigger(int id) { _triggers.Remove(id); }
 
 		public bool HasState(int layerIndex, int stateID)
 		{
-			return _controller != null && (_controller.Clip(stateID) != null || _controller.triggerTransitions.Values.Concat(_controller.stateBehaviours.Keys).Any(s => StringToHash(s) == stateID || StringToHash("Base Layer." + s) == stateID));
+			return _controller != null && (_controller.Clip(stateID) != null || _controller.stateBehaviours.Keys.Any(s => StringToHash(s) == stateID || StringToHash("Base Layer." + s) == stateID));
 		}
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { Play(StringToHash(stateName), stateName, normalizedTime); }
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) { Play(stateNameHash, null, normalizedTime); }
 		void Play(int hash, string name, float normalizedTime)
 		{
-			Sync();
 			// With no time given, the state that is already playing goes on.
 			if (float.IsNegativeInfinity(normalizedTime) && _version > 0 && (hash == _state || hash == _fullState)) return;
 			Exit();
@@ -134,7 +128,6 @@ namespace UnityEngine
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			Sync();
 			return new AnimatorStateInfo { _hash = _state, _fullHash = _fullState, _time = _time, _length = Length };
 		}
 
@@ -167,20 +160,17 @@ namespace UnityEngine
 
 		internal override void EngineUpdate()
 		{
-			Sync();
-			_lastPass = Engine.UpdatePass;
-			if (_controller != null)
+			if (_controller != null && _triggers.Count > 0)
 				foreach (int t in _triggers.ToList())
 				{
-					string key = _controller.triggerTransitions.Keys.FirstOrDefault(k => StringToHash(k) == t);
-					string target = key != null ? _controller.triggerTransitions[key] : _controller.Clip(t)?.name;
+					string target = _controller.Clip(t)?.name;
 					if (target == null) continue;
 					_triggers.Remove(t);
 					Exit();
 					Enter(target, StringToHash(target), 0f);
 					break;
 				}
-			_time += (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
+			_time += Time.deltaTime * speed;
 			if (_clip == null || _time <= _fired) return;
 			int version = _version;
 			foreach (AnimationEvent e in _clip.EventsBetween(_fired, _time).ToList())
