@@ -41,17 +41,21 @@ public static class CameraShakeHelpers {
 			_impact = impact;
 			_duration = impact * DURATION_PER_IMPACT;
 			_t = 0f;
+			enabled = true;
 		}
 
 		private void LateUpdate() {
 			transform.localPosition -= _offset;
 			_offset = Vector3.zero;
-			if (_t < _duration) {
-				_t += Time.deltaTime;
-				float strength = _impact * OFFSET_PER_IMPACT * Mathf.Clamp01(1f - _t / _duration);
-				_offset = new Vector3(Random.Range(-strength, strength), Random.Range(-strength, strength), 0f);
-				transform.localPosition += _offset;
+			if (_t >= _duration) {
+				// Idle until the next shake.
+				enabled = false;
+				return;
 			}
+			_t += Time.deltaTime;
+			float strength = _impact * OFFSET_PER_IMPACT * Mathf.Clamp01(1f - _t / _duration);
+			_offset = new Vector3(Random.Range(-strength, strength), Random.Range(-strength, strength), 0f);
+			transform.localPosition += _offset;
 		}
 	}
 }

@@ -8,15 +8,13 @@ public class GammaCorrectionEffect : MonoBehaviour {
 	public Material GammaMaterial;
 	public string GammaProperty = "_Gamma";
 
-	public float Gamma { get; private set; } = 1f;
-
 	/// <summary>
 	/// Call after the brightness setting has been stored.
 	/// </summary>
 	public void UpdateGamma() {
-		Gamma = PlayerPrefs.GetInt("BRIGHT", OptionsInitializer.DEFAULT_BRIGHTNESS) / OptionsInitializer.BRIGHTNESS_DIVISOR;
+		float gamma = PlayerPrefs.GetInt("BRIGHT", OptionsInitializer.DEFAULT_BRIGHTNESS) / OptionsInitializer.BRIGHTNESS_DIVISOR;
 		if (GammaMaterial != null) {
-			GammaMaterial.SetFloat(GammaProperty, Gamma);
+			GammaMaterial.SetFloat(GammaProperty, gamma);
 		}
 	}
 }

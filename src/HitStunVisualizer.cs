@@ -88,18 +88,14 @@ public class HitStunVisualizer : MonoBehaviour, IPausable
 
     public void CancelStunStars()
     {
-        if (_stars != null)
-            StopCoroutine(_stars);
-        _stars = null;
+        this.EnsureCoroutineStopped(ref _stars);
         if (StunStars != null)
             StunStars.SetActive(false);
     }
 
     public void ResetMaterial()
     {
-        if (_flash != null)
-            StopCoroutine(_flash);
-        _flash = null;
+        this.EnsureCoroutineStopped(ref _flash);
         setMaterials(false);
     }
 

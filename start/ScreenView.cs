@@ -15,28 +15,22 @@ public static class ScreenView
 		foreach (ScreenState root in Object.FindObjectsOfType<ScreenState>().Where(s => s.ParentScreen == null))
 			for (ScreenState s = root; s != null; s = s.ChildScreen) screens.Add(s.name);
 		GameObject selected = EventSystem.current == null ? null : EventSystem.current.currentSelectedGameObject;
-		string label = selected == null ? null : Texts(selected).FirstOrDefault();
+		string label = selected == null ? null : Texts(selected.GetComponentsInChildren<Graphic>()).FirstOrDefault();
 		return "-- frame " + Time.frameCount + " --\n" +
 			"Screens: " + string.Join(" > ", screens) + "\n" +
 			"Selected: " + (selected == null ? "none" : label ?? selected.name) + "\n" +
-			"Texts: " + string.Join(" | ", Object.FindObjectsOfType<Graphic>().Where(Shown).Select(Text).Where(t => !string.IsNullOrEmpty(t)));
+			"Texts: " + string.Join(" | ", Texts(Object.FindObjectsOfType<Graphic>()));
 	}
 
-	static IEnumerable<string> Texts(GameObject go)
+	static IEnumerable<string> Texts(IEnumerable<Graphic> graphics)
 	{
-		return go.GetComponentsInChildren<Graphic>().Where(Shown).Select(Text).Where(t => !string.IsNullOrEmpty(t));
+		return graphics.Where(Shown).Select(Text).Where(t => !string.IsNullOrEmpty(t));
 	}
 
 	static string Text(Graphic g) { return g is TMP_Text t ? t.text : g is Text u ? u.text : null; }
 
 	static bool Shown(Graphic g)
 	{
-		if (!g.isActiveAndEnabled || g.color.a <= 0f) return false;
-		for (Transform t = g.transform; t != null; t = t.parent)
-		{
-			CanvasGroup group = t.GetComponent<CanvasGroup>();
-			if (group != null && group.alpha <= 0f) return false;
-		}
-		return true;
+		return g.isActiveAndEnabled && g.color.a > 0f && !g.GetComponentsInParent<CanvasGroup>().Any(c => c.alpha <= 0f);
 	}
 }

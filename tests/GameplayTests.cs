@@ -47,7 +47,7 @@ public class GameplayTests : World
 		player.transform.position = new Vector2(-5f, 1f);
 		Frames(2);
 		Assert.True(snail.ActionDelay > 0f);
-		Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+		Assert.Empty(Errors);
 	}
 
 	/// <summary>A doppelganger keeps its blob collider shapes (HitboxFrames gathered in Awake), takes its hero frames when
@@ -89,7 +89,7 @@ public class GameplayTests : World
 		blob.GetComponent<EventNotifier>().SendEvent(new ResetEnemyEvent());
 		Assert.Equal((Vector2.zero, new Vector2(2f, 1f), new Vector2(0f, -0.5f)),
 			(blob.PhysicalCollider.offset, blob.PhysicalCollider.size, blob.GroundCollider.offset));
-		Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+		Assert.Empty(Errors);
 	}
 
 	/// <summary>Pip's strike dive as pip drives it (eight points set once, Begin over 0.56 s with sine in-out, FixedUpdate every
@@ -164,7 +164,7 @@ public class GameplayTests : World
 		door.Locked = true;
 		Run(false);
 		Assert.True(platform.canMove && light.activeSelf);
-		Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+		Assert.Empty(Errors);
 	}
 
 	/// <summary>A world saved by WorldInfoWrapper (JSON beside the .dat it reads) and gathered again: the room lookup finds
@@ -189,6 +189,6 @@ public class GameplayTests : World
 		Assert.Equal((2, 1, 1, 3, true, 3, "fst", 5, 2, true, "forest"), (room.x, room.y, room.width, room.height, room.save_point,
 			room.save_point_id, room.save_unlock_key, room.map_sprite, room.map_color, room.merchant, room.music_brush));
 		Assert.Null(WorldInfoWrapper.GetLevelQuadForRoomName("Cave_01"));
-		Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+		Assert.Empty(Errors);
 	}
 }
