@@ -6,3 +6,4 @@ namespace Runemark.Unity { internal static class Placeholder { } }         // a 
 namespace TinyJSON { internal static class Placeholder { } }               // a JSON serializer
 namespace ScriptableObjectArchitecture { internal static class Placeholder { } } // an event/variable asset package
 namespace UnityEngine.Delaunay { internal static class Placeholder { } }   // a Voronoi/Delaunay triangulation package
+namespace Rewired.Data.Mapping { internal static class Placeholder { } }   // the input package's mapping data

@@ -33,13 +33,7 @@ namespace Rewired.UI.ControlMapper
 	{
 		public virtual string GetActionName(int actionId) { return ReInput.mapping.GetAction(actionId)?.descriptiveName ?? ""; }
 
-		public virtual string GetActionName(int actionId, AxisRange axisRange)
-		{
-			InputAction a = ReInput.mapping.GetAction(actionId);
-			if (a == null) return "";
-			string half = axisRange == AxisRange.Positive ? a.positiveDescriptiveName : axisRange == AxisRange.Negative ? a.negativeDescriptiveName : "";
-			return string.IsNullOrEmpty(half) ? a.descriptiveName : half;
-		}
+		public virtual string GetActionName(int actionId, AxisRange axisRange) { return GetActionName(actionId); }
 
 		public virtual string GetMapCategoryName(int id) { return Name(ReInput.Settings.MapCategories, id); }
 		public virtual string GetActionCategoryName(int id) { return Name(ReInput.Settings.ActionCategories, id); }

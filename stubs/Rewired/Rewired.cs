@@ -1,4 +1,4 @@
-// Stand-in for the Rewired input package (namespaces Rewired, Rewired.Data.Mapping); only what the game calls. It maps input
+// Stand-in for the Rewired input package (namespace Rewired); only what the game calls. It maps input
 // for real: player 0's actions read UnityEngine.Input through controller maps, loaded from the game's input settings
 // (ProjectSettings/Input.txt beside the program, whose top describes its format). Maps can be remapped by setting an
 // ActionElementMap's elementIdentifierId (a KeyCode for keyboard and mouse, a pad element id for the joystick).
@@ -15,7 +15,8 @@
 // not smoothed. Button timing runs on unscaled time: a short press is a hold of 0.25 s; repeating fires on the press,
 // after 0.4 s, then every 0.1 s. Each update loop keeps its own samples, as Rewired's Update and FixedUpdate loops do:
 // an element is sampled the first time it is asked for in a frame (in Update) or in a fixed step (in FixedUpdate), and
-// its previous value is its value when that loop last sampled it, so a press is "down" once in each loop. After Engine.Reset (the clock goes back) input starts afresh from the default maps.
+// its previous value is its value when that loop last sampled it, so a press is "down" once in each loop. Engine.Reset
+// calls ReInput.Reset: input starts afresh from the default maps, with no last controller and no listeners.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -48,7 +49,8 @@ namespace Rewired
 		static Player _player;
 		static int _frame = -1;
 		static bool _joystickConnected;
-		static readonly Dictionary<(string, bool), (int tick, float now, float before)> _samples = new Dictionary<(string, bool), (int, float, float)>();
+		static readonly Dictionary<(KeyCode key, string axis, bool fixedLoop), (int tick, float now, float before)> _samples =
+			new Dictionary<(KeyCode, string, bool), (int, float, float)>();
 
 		public static PlayerHelper players { get; } = new PlayerHelper();
 		public static MappingHelper mapping { get; } = new MappingHelper();
@@ -61,19 +63,22 @@ namespace Rewired
 
 		internal static int ActionId(string name) { return Settings.Ids.TryGetValue(name, out int id) ? id : -1; }
 
-		/// <summary>Once a frame: notices a joystick going away and which controller was used last. When the clock has gone
-		/// back (Engine.Reset wiped the world), input starts afresh: default maps, no last controller, no listeners.</summary>
+		/// <summary>Called by Engine.Reset (the world is wiped): input starts afresh with the default maps, no samples, no
+		/// last controller, the joystick not yet seen and no listeners.</summary>
+		internal static void Reset()
+		{
+			_player?.Restore();
+			_samples.Clear();
+			LastActive = null;
+			_joystickConnected = false;
+			ControllerDisconnectedEvent = null;
+			_frame = -1;
+		}
+
+		/// <summary>Once a frame: notices a joystick going away and which controller was used last.</summary>
 		internal static void Refresh()
 		{
 			if (_frame == Time.frameCount) return;
-			if (Time.frameCount < _frame)
-			{
-				_player?.Restore();
-				_samples.Clear();
-				LastActive = null;
-				_joystickConnected = false;
-				ControllerDisconnectedEvent = null;
-			}
 			_frame = Time.frameCount;
 			string[] joysticks = Input.GetJoystickNames();
 			if (joysticks.Length > 0) Joystick.name = joysticks[0];
@@ -89,14 +94,15 @@ namespace Rewired
 		}
 
 		/// <summary>A joystick axis now, or when this update loop last sampled it.</summary>
-		internal static float Axis(string name, bool prev) { return Sample(name, prev, () => Input.GetAxisRaw(name)); }
-		internal static bool Key(KeyCode key, bool prev) { return Sample(key.ToString(), prev, () => Input.GetKey(key) ? 1f : 0f) > 0.5f; }
+		internal static float Axis(string name, bool prev) { return Sample(KeyCode.None, name, prev, () => Input.GetAxisRaw(name)); }
+		internal static bool Key(KeyCode key, bool prev) { return Sample(key, null, prev, () => Input.GetKey(key) ? 1f : 0f) > 0.5f; }
 
-		static float Sample(string element, bool prev, Func<float> read)
+		static float Sample(KeyCode key, string axis, bool prev, Func<float> read)
 		{
 			bool fixedLoop = Time.inFixedTimeStep;
 			int tick = fixedLoop ? Mathf.RoundToInt(Time.fixedTime / Time.fixedDeltaTime) : Time.frameCount;
-			if (!_samples.TryGetValue((element, fixedLoop), out var s) || s.tick != tick) _samples[(element, fixedLoop)] = s = (tick, read(), s.now);
+			var element = (key, axis, fixedLoop);
+			if (!_samples.TryGetValue(element, out var s) || s.tick != tick) _samples[element] = s = (tick, read(), s.now);
 			return prev ? s.before : s.now;
 		}
 
@@ -117,7 +123,6 @@ namespace Rewired
 	{
 		internal bool isButton;
 		internal int id;
-		internal string name;
 		public string descriptiveName { get; internal set; }
 		public string positiveDescriptiveName { get; internal set; }
 		public string negativeDescriptiveName { get; internal set; }
@@ -197,26 +202,27 @@ namespace Rewired
 		/// <summary>The bound key or pad element; setting it remaps the binding.</summary>
 		public int elementIdentifierId { get; set; }
 		public KeyCode keyCode { get { return controllerType == ControllerType.Joystick ? KeyCode.None : (KeyCode)elementIdentifierId; } }
-		public string elementIdentifierName
-		{
-			get { return controllerType != ControllerType.Joystick ? keyCode.ToString() : elementIdentifierId >= 0 && elementIdentifierId < ReInput.Pad.Length ? ReInput.Pad[elementIdentifierId].name : null; }
-		}
+		public string elementIdentifierName { get { return controllerType != ControllerType.Joystick ? keyCode.ToString() : pad.name; } }
 
-		string axis { get { return controllerType == ControllerType.Joystick && elementIdentifierName != null ? ReInput.Pad[elementIdentifierId].axis : null; } }
-		internal bool isButton { get { return axis == null; } }
+		/// <summary>The gamepad element bound; default (no name) for the keyboard and mouse, or when the id names none.</summary>
+		(string name, string axis, KeyCode key) pad
+		{
+			get { return controllerType == ControllerType.Joystick && elementIdentifierId >= 0 && elementIdentifierId < ReInput.Pad.Length ? ReInput.Pad[elementIdentifierId] : default; }
+		}
+		internal bool isButton { get { return pad.axis == null; } }
 
 		internal float Value(bool prev)
 		{
-			if (elementIdentifierName == null) return 0f;
-			string a = axis;
+			var p = pad;
+			bool joystick = controllerType == ControllerType.Joystick;
+			if (joystick && p.name == null) return 0f;
 			float v;
-			if (a != null)
+			if (p.axis != null)
 			{
-				v = ReInput.Axis(a, prev);
+				v = ReInput.Axis(p.axis, prev);
 				return axisRange == AxisRange.Positive ? Mathf.Max(v, 0f) : axisRange == AxisRange.Negative ? Mathf.Min(v, 0f) : v;
 			}
-			KeyCode k = controllerType == ControllerType.Joystick ? ReInput.Pad[elementIdentifierId].key : keyCode;
-			v = ReInput.Key(k, prev) ? 1f : 0f;
+			v = ReInput.Key(joystick ? p.key : keyCode, prev) ? 1f : 0f;
 			return axisRange == AxisRange.Negative ? -v : v;
 		}
 	}
@@ -399,12 +405,12 @@ namespace Rewired
 				if (f[0] == "action")
 				{
 					string[] names = string.Join(" ", f.Skip(5)).Split('|');
-					var a = new InputAction { id = int.Parse(f[1]), name = f[2], isButton = f[3] == "Button", descriptiveName = names[0] };
+					var a = new InputAction { id = int.Parse(f[1]), isButton = f[3] == "Button", descriptiveName = names[0] };
 					a.positiveDescriptiveName = names.Length > 1 ? names[1] : "";
 					a.negativeDescriptiveName = names.Length > 2 ? names[2] : "";
 					Index(ActionCategories, f[4]);
 					Actions[a.id] = a;
-					Ids[a.name] = a.id;
+					Ids[f[2]] = a.id;
 				}
 				else if (f[0] == "map")
 				{
@@ -428,10 +434,4 @@ namespace Rewired
 			return list.IndexOf(name);
 		}
 	}
-}
-
-namespace Rewired.Data.Mapping
-{
-	// The game names this namespace in a using line and uses nothing from it; a namespace needs a type to exist.
-	internal static class Placeholder { }
 }

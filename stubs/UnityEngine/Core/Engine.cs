@@ -319,6 +319,7 @@ namespace UnityEngine
 			UpdatePass = 0;
 			Time.ResetClock();
 			Input.ResetAll();
+			Rewired.ReInput.Reset();
 			SceneManager.ResetScenes();
 			Resources.ResetCache();
 			PlayerPrefs.Reload();
