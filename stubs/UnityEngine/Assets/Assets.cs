@@ -44,15 +44,15 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		Dictionary<int, object> _props = new Dictionary<int, object>();
 		public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
-		public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; mainTextureOffset = source.mainTextureOffset; _props = new Dictionary<int, object>(source._props); name = source.name; }
+		public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; mainTextureOffset = source.mainTextureOffset; name = source.name; }
 		public Shader shader { get; set; }
 		public Color color { get; set; } = Color.white;
 		public Texture mainTexture { get; set; }
 		public Vector2 mainTextureOffset { get; set; }
-		public void SetFloat(string name, float value) { _props[Shader.PropertyToID(name)] = value; }
-		public void SetFloat(int nameID, float value) { _props[nameID] = value; }
+		// Nothing reads shader values here.
+		public void SetFloat(string name, float value) { }
+		public void SetFloat(int nameID, float value) { }
 	}
 
 	public class Font : Object { }

@@ -87,6 +87,21 @@ namespace UnityEngine
 			return c;
 		}
 
+		/// <summary>Replaces the plain Transform by a RectTransform in place, as Unity does when a UI component is added.</summary>
+		internal RectTransform ToRectTransform()
+		{
+			if (transform is RectTransform rt) return rt;
+			Transform old = transform;
+			rt = new RectTransform { localPosition = old.localPosition, localRotation = old.localRotation, localScale = old.localScale };
+			rt._gameObject = this;
+			_components[0] = rt;
+			rt._parent = old._parent;
+			if (old._parent != null) old._parent._children[old._parent._children.IndexOf(old)] = rt;
+			foreach (Transform c in old._children) { c._parent = rt; rt._children.Add(c); }
+			old._destroyed = true;
+			return rt;
+		}
+
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(Type type)
 		{

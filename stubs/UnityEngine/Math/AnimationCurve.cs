@@ -6,26 +6,19 @@ namespace UnityEngine
     public struct Keyframe
     {
         public float time, value, inTangent, outTangent;
-        public Keyframe(float time, float value) : this(time, value, 0, 0) { }
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
-        }
+        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0; outTangent = 0; }
     }
 
     public class AnimationCurve
     {
         Keyframe[] _keys;
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        public Keyframe[] keys
+        public AnimationCurve(params Keyframe[] keys)
         {
-            get => (Keyframe[])_keys.Clone();
-            set { _keys = (Keyframe[])(value ?? new Keyframe[0]).Clone(); Array.Sort(_keys, (p, q) => p.time.CompareTo(q.time)); }
+            _keys = (Keyframe[])(keys ?? new Keyframe[0]).Clone();
+            Array.Sort(_keys, (p, q) => p.time.CompareTo(q.time));
         }
-        public int length => _keys.Length;
 
-        // Clamped outside the keys; cubic Hermite between two keys, stepped where a tangent is infinite.
+        // Clamped outside the keys; cubic Hermite between two keys.
         public float Evaluate(float time)
         {
             int n = _keys.Length;
@@ -35,7 +28,6 @@ namespace UnityEngine
             int i = 1;
             while (_keys[i].time < time) i++;
             Keyframe a = _keys[i - 1], b = _keys[i];
-            if (float.IsInfinity(a.outTangent) || float.IsInfinity(b.inTangent)) return a.value;
             float dt = b.time - a.time, t = (time - a.time) / dt, t2 = t * t, t3 = t2 * t;
             return (2 * t3 - 3 * t2 + 1) * a.value + (t3 - 2 * t2 + t) * a.outTangent * dt
                  + (-2 * t3 + 3 * t2) * b.value + (t3 - t2) * b.inTangent * dt;

@@ -1,10 +1,9 @@
-// Stand-in for Unity's UnityEngine.Random (the engine is not here); only what the game calls. Seedable through InitState.
+// Stand-in for Unity's UnityEngine.Random (the engine is not here); only what the game calls.
 namespace UnityEngine
 {
     public static class Random
     {
-        static System.Random rng = new System.Random();
-        public static void InitState(int seed) { rng = new System.Random(seed); }
+        static readonly System.Random rng = new System.Random();
 
         // In [0, 1], both ends included.
         public static float value => rng.Next(0x1000001) / (float)0x1000000;

@@ -30,22 +30,27 @@ namespace UnityEngine
 		public bool IsTouchingLayers(int layerMask = Physics2D.AllLayers)
 		{
 			if (!isActiveAndEnabled) return false;
-			return Physics2D.Colliders(layerMask, true).Any(o => o != this && !Physics2D.GetIgnoreCollision(this, o)
-				&& !Physics2D.GetIgnoreLayerCollision(gameObject.layer, o.gameObject.layer)
-				&& (attachedRigidbody != null || o.attachedRigidbody != null) && (attachedRigidbody == null || attachedRigidbody != o.attachedRigidbody)
-				&& Pieces().Any(a => o.Pieces().Any(b => Physics2D.Cast(b, a, Vector2.zero, 0f, out _, out _, Physics2D.ContactOffset))));
+			Rigidbody2D body = attachedRigidbody;
+			Physics2D.Piece[] mine = Pieces().ToArray();
+			return Physics2D.Colliders(layerMask, true).Any(o =>
+			{
+				if (o == this || Physics2D.GetIgnoreCollision(this, o) || Physics2D.GetIgnoreLayerCollision(gameObject.layer, o.gameObject.layer)) return false;
+				// Two colliders on no body, or on the same one, do not touch.
+				Rigidbody2D other = o.attachedRigidbody;
+				if (body == null ? other == null : body == other) return false;
+				Physics2D.Piece[] theirs = o.Pieces().ToArray();
+				return mine.Any(a => theirs.Any(b => Physics2D.Cast(b, a, Vector2.zero, 0f, out _, out _, Physics2D.ContactOffset)));
+			});
 		}
-		public bool OverlapPoint(Vector2 point) { return Pieces().Any(p => Physics2D.Cast(p, new Physics2D.Piece(point), Vector2.zero, 0f, out _, out _)); }
 	}
 
 	public sealed class BoxCollider2D : Collider2D
 	{
 		public Vector2 size { get; set; } = Vector2.one;
-		public float edgeRadius { get; set; }
 		internal override IEnumerable<Physics2D.Piece> Pieces()
 		{
 			Vector2 h = size / 2f;
-			yield return new Physics2D.Piece(edgeRadius, World(-h), World(new Vector2(h.x, -h.y)), World(h), World(new Vector2(-h.x, h.y)));
+			yield return new Physics2D.Piece(0f, World(-h), World(new Vector2(h.x, -h.y)), World(h), World(new Vector2(-h.x, h.y)));
 		}
 	}
 
@@ -90,7 +95,6 @@ namespace UnityEngine
 		public Vector2 point { get; set; }
 		public Vector2 normal { get; set; }
 		public float distance { get; set; }
-		public float fraction { get; set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
 		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}

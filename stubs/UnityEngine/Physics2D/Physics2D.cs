@@ -2,7 +2,6 @@
 // nothing, and queries are answered from the colliders that exist (enabled, active, on the mask's layers, triggers as
 // queriesHitTriggers says) by their shapes. Every shape is a convex hull grown by a radius; a query shape is cast by
 // a ray against the Minkowski difference of the two.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -10,7 +9,7 @@ namespace UnityEngine
 {
 	public static class Physics2D
 	{
-		public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = -5, AllLayers = -1;
+		public const int DefaultRaycastLayers = -5, AllLayers = -1;
 		internal const float ContactOffset = 0.01f;
 		static readonly HashSet<(Collider2D, Collider2D)> _ignored = new HashSet<(Collider2D, Collider2D)>();
 		static readonly int[] _layerIgnores = new int[32];
@@ -48,7 +47,6 @@ namespace UnityEngine
 		{
 			return Cast(Box(origin, size, angle), origin, direction, distance, layerMask);
 		}
-		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) { return Cast(new Piece(point), point, Vector2.zero, 0f, layerMask).collider; }
 		public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) { return Cast(new Piece(radius, point), point, Vector2.zero, 0f, layerMask).collider; }
 		public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers) { return Cast(Box(point, size, angle), point, Vector2.zero, 0f, layerMask).collider; }
 
@@ -62,7 +60,7 @@ namespace UnityEngine
 		/// <summary>The enabled colliders on active objects in the mask (triggers only when they count).</summary>
 		internal static IEnumerable<Collider2D> Colliders(int layerMask, bool withTriggers)
 		{
-			return Engine.FindAll(typeof(Collider2D)).Cast<Collider2D>().Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && (withTriggers || !c.isTrigger));
+			return Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && (withTriggers || !c.isTrigger));
 		}
 
 		/// <summary>The first collider the query shape meets moving from where it is along the direction.</summary>
@@ -76,11 +74,7 @@ namespace UnityEngine
 					if (!Cast(p, shape, dir, distance, out float t, out Vector2 n) || t >= best.distance) continue;
 					Vector2 centroid = origin + dir * t;
 					Vector2 support = shape.Points.OrderBy(v => Vector2.Dot(v, n)).First() - origin;
-					best = new RaycastHit2D
-					{
-						collider = c, distance = t, normal = n, point = centroid + support - n * shape.Radius,
-						fraction = distance > 0f && !float.IsPositiveInfinity(distance) ? t / distance : 0f,
-					};
+					best = new RaycastHit2D { collider = c, distance = t, normal = n, point = centroid + support - n * shape.Radius };
 				}
 			if (best.collider == null) best.distance = 0f;
 			return best;
@@ -116,18 +110,12 @@ namespace UnityEngine
 					if (disc >= 0f && s >= 0f && s < t) { t = s; normal = (dir * s - v).normalized; }
 				}
 				if (m.Length < 2) continue;
-				// Each edge moved out by the radius (a two-point hull has both sides of its one edge).
-				for (int side = 0; side < (m.Length == 2 ? 2 : 1); side++)
-				{
-					Vector2 a = m[i], b = m[(i + 1) % m.Length];
-					if (m.Length == 2 && i == 1) break;
-					if (side == 1) { Vector2 tmp = a; a = b; b = tmp; }
-					Vector2 e = b - a, n = new Vector2(e.y, -e.x).normalized, a2 = a + n * r;
-					float dn = Vector2.Dot(dir, n);
-					if (dn >= 0f) continue;
-					float s = Vector2.Dot(a2, n) / dn, u = Vector2.Dot(dir * s - a2, e) / e.sqrMagnitude;
-					if (s >= 0f && s < t && u >= 0f && u <= 1f) { t = s; normal = n; }
-				}
+				// Each edge moved out by the radius (wrapping round, a two-point hull's one edge is met from both sides).
+				Vector2 a = m[i], e = m[(i + 1) % m.Length] - a, n = new Vector2(e.y, -e.x).normalized, a2 = a + n * r;
+				float dn = Vector2.Dot(dir, n);
+				if (dn >= 0f) continue;
+				float at = Vector2.Dot(a2, n) / dn, u = Vector2.Dot(dir * at - a2, e) / e.sqrMagnitude;
+				if (at >= 0f && at < t && u >= 0f && u <= 1f) { t = at; normal = n; }
 			}
 			return t <= max;
 		}

@@ -1,6 +1,5 @@
 // Stand-in for Unity's Camera and UnityEngine.Rendering's command buffers (the engine is not here and renders nothing):
 // a camera keeps its settings and maps points with an orthographic projection over the screen or its target texture.
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Rendering;
 
@@ -10,10 +9,8 @@ namespace UnityEngine
 
 	public sealed class Camera : Behaviour
 	{
-		[System.NonSerialized] readonly List<(CameraEvent evt, CommandBuffer buffer)> _buffers = new List<(CameraEvent, CommandBuffer)>();
-
 		/// <summary>The first enabled camera tagged "MainCamera".</summary>
-		public static Camera main { get { return Engine.FindAll(typeof(Camera)).Cast<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); } }
+		public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); } }
 		/// <summary>The camera rendering right now: none, as nothing renders here.</summary>
 		public static Camera current { get { return null; } }
 
@@ -23,21 +20,17 @@ namespace UnityEngine
 		public RenderTexture targetTexture { get; set; }
 		public DepthTextureMode depthTextureMode { get; set; }
 
-		public int pixelWidth { get { return Mathf.RoundToInt((targetTexture != null ? targetTexture.width : Screen.width) * rect.width); } }
-		public int pixelHeight { get { return Mathf.RoundToInt((targetTexture != null ? targetTexture.height : Screen.height) * rect.height); } }
-		Rect pixelRect
-		{
-			get
-			{
-				float w = targetTexture != null ? targetTexture.width : Screen.width, h = targetTexture != null ? targetTexture.height : Screen.height;
-				return new Rect(rect.x * w, rect.y * h, pixelWidth, pixelHeight);
-			}
-		}
+		/// <summary>The target texture's size, else the screen's.</summary>
+		Vector2 TargetSize { get { return targetTexture != null ? new Vector2(targetTexture.width, targetTexture.height) : new Vector2(Screen.width, Screen.height); } }
+		public int pixelWidth { get { return Mathf.RoundToInt(TargetSize.x * rect.width); } }
+		public int pixelHeight { get { return Mathf.RoundToInt(TargetSize.y * rect.height); } }
+		Rect pixelRect { get { Vector2 size = TargetSize; return new Rect(rect.x * size.x, rect.y * size.y, pixelWidth, pixelHeight); } }
 		float? _aspect;
 		/// <summary>The pixel rect's width over height, until one is set.</summary>
 		public float aspect { get { return _aspect ?? (pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f); } set { _aspect = value; } }
 
-		public void AddCommandBuffer(CameraEvent evt, CommandBuffer buffer) { _buffers.Add((evt, buffer)); }
+		// Nothing renders here, so the buffer is never run.
+		public void AddCommandBuffer(CameraEvent evt, CommandBuffer buffer) { }
 
 		/// <summary>0..1 across the view, z the distance in front of the camera.</summary>
 		public Vector3 WorldToViewportPoint(Vector3 position)
@@ -64,14 +57,10 @@ namespace UnityEngine.Rendering
 	public enum CameraEvent { BeforeDepthTexture = 0, AfterDepthTexture = 1, BeforeDepthNormalsTexture = 2, AfterDepthNormalsTexture = 3, BeforeGBuffer = 4, AfterGBuffer = 5, BeforeLighting = 6, AfterLighting = 7, BeforeFinalPass = 8, AfterFinalPass = 9, BeforeForwardOpaque = 10, AfterForwardOpaque = 11, BeforeImageEffectsOpaque = 12, AfterImageEffectsOpaque = 13, BeforeSkybox = 14, AfterSkybox = 15, BeforeForwardAlpha = 16, AfterForwardAlpha = 17, BeforeImageEffects = 18, AfterImageEffects = 19, AfterEverything = 20 }
 	public enum BuiltinRenderTextureType { CurrentActive = 1, CameraTarget = 2, Depth = 3, DepthNormals = 4, ResolvedDepth = 5, GBuffer0 = 10, GBuffer1 = 11, GBuffer2 = 12, GBuffer3 = 13, Reflections = 14, MotionVectors = 15 }
 
+	/// <summary>Names nothing here: the commands that take it are dropped.</summary>
 	public struct RenderTargetIdentifier
 	{
-		readonly BuiltinRenderTextureType _type;
-		readonly Texture _texture;
-		public RenderTargetIdentifier(BuiltinRenderTextureType type) { _type = type; _texture = null; }
-		public RenderTargetIdentifier(Texture tex) { _type = 0; _texture = tex; }
-		public static implicit operator RenderTargetIdentifier(BuiltinRenderTextureType type) { return new RenderTargetIdentifier(type); }
-		public static implicit operator RenderTargetIdentifier(Texture tex) { return new RenderTargetIdentifier(tex); }
+		public static implicit operator RenderTargetIdentifier(BuiltinRenderTextureType type) { return default; }
 	}
 
 	/// <summary>Records nothing to draw: commands are dropped, as nothing renders here.</summary>

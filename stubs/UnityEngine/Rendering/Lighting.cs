@@ -41,10 +41,9 @@ namespace UnityEngine
 			internal MainModule(ParticleSystem system) { _system = system; }
 			public bool prewarm { get { return _system._prewarm; } set { _system._prewarm = value; } }
 			public float simulationSpeed { get { return _system._simulationSpeed; } set { _system._simulationSpeed = value; } }
-			public bool playOnAwake { get { return _system._playOnAwake; } set { _system._playOnAwake = value; } }
 		}
 
-		bool _prewarm, _playOnAwake = true;
+		bool _prewarm;
 		float _simulationSpeed = 1f;
 		[System.NonSerialized] bool _playing;
 
@@ -54,7 +53,8 @@ namespace UnityEngine
 		public void Play() { _playing = true; }
 		public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting) { _playing = false; }
 
-		internal override void EngineAwake() { if (_playOnAwake) _playing = true; }
+		// Plays on awake, as Unity's default has it.
+		internal override void EngineAwake() { _playing = true; }
 	}
 
 	public sealed class ParticleSystemForceField : Behaviour

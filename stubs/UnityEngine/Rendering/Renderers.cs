@@ -5,10 +5,9 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		Material _material;
-		bool _enabled = true;
 		[System.NonSerialized] bool _own;
 
-		public bool enabled { get { return _enabled; } set { _enabled = value; } }
+		public bool enabled { get; set; } = true;
 		public Material sharedMaterial { get { return _material; } set { _material = value; _own = false; } }
 		/// <summary>As in Unity, the first read gives this renderer its own copy of the shared material.</summary>
 		public Material material
@@ -23,8 +22,6 @@ namespace UnityEngine
 		}
 		public string sortingLayerName { get; set; } = "Default";
 		public int sortingOrder { get; set; }
-		/// <summary>Nothing is drawn here: an enabled renderer on an active object counts as seen.</summary>
-		public bool isVisible { get { return _enabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class SpriteRenderer : Renderer

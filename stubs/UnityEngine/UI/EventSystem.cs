@@ -10,7 +10,6 @@ namespace UnityEngine.EventSystems
 	public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
 	public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
 	public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
-	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 
 	public class BaseEventData
 	{
@@ -19,25 +18,17 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-		public InputButton button { get; set; }
 	}
 
 	public class EventSystem : MonoBehaviour
 	{
 		static readonly List<EventSystem> m_EventSystems = new List<EventSystem>();
-		[SerializeField] GameObject m_FirstSelected;
 		[NonSerialized] GameObject m_CurrentSelected;
 		[NonSerialized] bool m_SelectionGuard;
 
 		/// <summary>The most recently enabled EventSystem that is still enabled.</summary>
-		public static EventSystem current
-		{
-			get { m_EventSystems.RemoveAll(e => e == null); return m_EventSystems.LastOrDefault(); }
-			set { if (m_EventSystems.Remove(value)) m_EventSystems.Add(value); }
-		}
-		public GameObject firstSelectedGameObject { get { return m_FirstSelected; } set { m_FirstSelected = value; } }
+		public static EventSystem current { get { m_EventSystems.RemoveAll(e => e == null); return m_EventSystems.LastOrDefault(); } }
 		public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
 		public bool alreadySelecting { get { return m_SelectionGuard; } }
 
@@ -57,8 +48,6 @@ namespace UnityEngine.EventSystems
 
 		protected virtual void OnEnable() { m_EventSystems.Add(this); }
 		protected virtual void OnDisable() { m_EventSystems.Remove(this); }
-		// Unity's input module selects the first selected object when it starts.
-		protected virtual void Start() { if (m_CurrentSelected == null && m_FirstSelected != null) SetSelectedGameObject(m_FirstSelected); }
 	}
 
 	public static class ExecuteEvents
@@ -68,7 +57,6 @@ namespace UnityEngine.EventSystems
 		public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, e) => h.OnSubmit(e);
 		public static EventFunction<ISelectHandler> selectHandler { get; } = (h, e) => h.OnSelect(e);
 		public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, e) => h.OnDeselect(e);
-		public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, e) => h.OnPointerClick((PointerEventData)e);
 
 		/// <summary>Calls the function on every active and enabled T component of the target; true if there was one.</summary>
 		public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler

@@ -17,17 +17,15 @@ namespace UnityEngine.Events
 		internal List<Delegate> m_PersistentCalls = new List<Delegate>();
 		[NonSerialized] internal List<Delegate> m_Calls = new List<Delegate>();
 
-		/// <summary>Stand-in only: wires a listener as the scene file would (Unity does it in the inspector).</summary>
-		public void AddPersistentListener(UnityAction call) { m_PersistentCalls.Add(call); }
-		public void RemoveAllListeners() { m_Calls.Clear(); }
 		internal IEnumerable<Delegate> Calls() { return m_PersistentCalls.Concat(m_Calls).Where(d => !(d.Target is Object o) || o != null).ToArray(); }
 	}
 
 	[Serializable]
 	public class UnityEvent : UnityEventBase
 	{
+		/// <summary>Stand-in only: wires a listener as the scene file would (Unity does it in the inspector).</summary>
+		public void AddPersistentListener(UnityAction call) { m_PersistentCalls.Add(call); }
 		public void AddListener(UnityAction call) { m_Calls.Add(call); }
-		public void RemoveListener(UnityAction call) { m_Calls.RemoveAll(d => d.Equals(call)); }
 		public void Invoke() { foreach (Delegate d in Calls()) ((UnityAction)d)(); }
 	}
 
@@ -35,13 +33,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { m_Calls.RemoveAll(d => d.Equals(call)); }
-		/// <summary>Stand-in only: wires a listener that takes the event's argument, as the scene file would.</summary>
-		public void AddPersistentListener(UnityAction<T0> call) { m_PersistentCalls.Add(call); }
-		public void Invoke(T0 arg0)
-		{
-			foreach (Delegate d in Calls())
-				if (d is UnityAction<T0> a) a(arg0); else ((UnityAction)d)();
-		}
+		public void Invoke(T0 arg0) { foreach (Delegate d in Calls()) ((UnityAction<T0>)d)(arg0); }
 	}
 }

@@ -1,7 +1,5 @@
 // Stand-in for Unity's UnityEngine.UI graphics (the engine is not here and draws nothing): Graphic, MaskableGraphic,
 // Image, RawImage and Text keep what they would show as plain data.
-using System.Linq;
-
 namespace UnityEngine.UI
 {
 	[RequireComponent(typeof(RectTransform))]
@@ -10,16 +8,12 @@ namespace UnityEngine.UI
 		static Material s_DefaultUI;
 		[SerializeField] Color m_Color = Color.white;
 		[SerializeField] Material m_Material;
-		[SerializeField] bool m_RaycastTarget = true;
 
 		public static Material defaultGraphicMaterial { get { return s_DefaultUI ?? (s_DefaultUI = new Material(Shader.Find("UI/Default")) { name = "Default UI Material" }); } }
 		public virtual Material defaultMaterial { get { return defaultGraphicMaterial; } }
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 		public virtual Material material { get { return m_Material != null ? m_Material : defaultMaterial; } set { m_Material = value; } }
-		public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
-		/// <summary>The nearest active and enabled Canvas among this object and its parents.</summary>
-		public Canvas canvas { get { return GetComponentsInParent<Canvas>().FirstOrDefault(c => c.isActiveAndEnabled); } }
 		public virtual void SetNativeSize() { }
 	}
 

@@ -11,10 +11,6 @@ namespace UnityEngine.UI
 	{
 		[Flags] public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
 		public Mode mode { get; set; }
-		public Selectable selectOnUp { get; set; }
-		public Selectable selectOnDown { get; set; }
-		public Selectable selectOnLeft { get; set; }
-		public Selectable selectOnRight { get; set; }
 		public static Navigation defaultNavigation { get { return new Navigation { mode = Mode.Automatic }; } }
 	}
 
@@ -58,10 +54,10 @@ namespace UnityEngine.UI
 			return true;
 		}
 
-		/// <summary>Unity's rule: among the other active, interactable, navigable Selectables, the one whose centre lies
-		/// in that direction from this one's rect edge, scoring the distance along the direction over the squared distance.</summary>
 		public static Selectable[] allSelectablesArray { get { return FindObjectsOfType<Selectable>(); } }
 
+		/// <summary>Unity's rule: among the other active, interactable, navigable Selectables, the one whose centre lies
+		/// in that direction from this one's rect edge, scoring the distance along the direction over the squared distance.</summary>
 		public Selectable FindSelectable(Vector3 dir)
 		{
 			dir = dir.normalized;
@@ -69,7 +65,7 @@ namespace UnityEngine.UI
 			Vector3 pos = transform.TransformPoint(GetPointOnRectEdge(transform as RectTransform, localDir));
 			float maxScore = float.NegativeInfinity;
 			Selectable bestPick = null;
-			foreach (Selectable sel in FindObjectsOfType<Selectable>())
+			foreach (Selectable sel in allSelectablesArray)
 			{
 				if (sel == this || !sel.isActiveAndEnabled || !sel.IsInteractable() || sel.navigation.mode == Navigation.Mode.None) continue;
 				var selRect = sel.transform as RectTransform;
@@ -91,16 +87,11 @@ namespace UnityEngine.UI
 			return r.center + new Vector2(r.width * dir.x * 0.5f, r.height * dir.y * 0.5f);
 		}
 
-		Selectable Find(Navigation.Mode axis, Selectable explicitPick, Vector3 dir)
-		{
-			Navigation nav = navigation;
-			if (nav.mode == Navigation.Mode.Explicit) return explicitPick;
-			return (nav.mode & axis) != 0 ? FindSelectable(transform.rotation * dir) : null;
-		}
-		public virtual Selectable FindSelectableOnLeft() { return Find(Navigation.Mode.Horizontal, navigation.selectOnLeft, Vector3.left); }
-		public virtual Selectable FindSelectableOnRight() { return Find(Navigation.Mode.Horizontal, navigation.selectOnRight, Vector3.right); }
-		public virtual Selectable FindSelectableOnUp() { return Find(Navigation.Mode.Vertical, navigation.selectOnUp, Vector3.up); }
-		public virtual Selectable FindSelectableOnDown() { return Find(Navigation.Mode.Vertical, navigation.selectOnDown, Vector3.down); }
+		Selectable Find(Navigation.Mode axis, Vector3 dir) { return (navigation.mode & axis) != 0 ? FindSelectable(transform.rotation * dir) : null; }
+		public virtual Selectable FindSelectableOnLeft() { return Find(Navigation.Mode.Horizontal, Vector3.left); }
+		public virtual Selectable FindSelectableOnRight() { return Find(Navigation.Mode.Horizontal, Vector3.right); }
+		public virtual Selectable FindSelectableOnUp() { return Find(Navigation.Mode.Vertical, Vector3.up); }
+		public virtual Selectable FindSelectableOnDown() { return Find(Navigation.Mode.Vertical, Vector3.down); }
 
 		public virtual void Select()
 		{
@@ -112,18 +103,16 @@ namespace UnityEngine.UI
 		public virtual void OnDeselect(BaseEventData eventData) { }
 	}
 
-	public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+	public class Button : Selectable, ISubmitHandler
 	{
 		[Serializable] public class ButtonClickedEvent : UnityEvent { }
 
 		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 
-		void Press() { if (isActiveAndEnabled && IsInteractable()) onClick.Invoke(); }
-		public virtual void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) Press(); }
-		public virtual void OnSubmit(BaseEventData eventData) { Press(); }
+		public virtual void OnSubmit(BaseEventData eventData) { if (isActiveAndEnabled && IsInteractable()) onClick.Invoke(); }
 	}
 
-	public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+	public class Toggle : Selectable, ISubmitHandler
 	{
 		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
@@ -137,9 +126,7 @@ namespace UnityEngine.UI
 			set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
 		}
 
-		void InternalToggle() { if (isActiveAndEnabled && IsInteractable()) isOn = !isOn; }
-		public virtual void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) InternalToggle(); }
-		public virtual void OnSubmit(BaseEventData eventData) { InternalToggle(); }
+		public virtual void OnSubmit(BaseEventData eventData) { if (isActiveAndEnabled && IsInteractable()) isOn = !isOn; }
 	}
 
 	[RequireComponent(typeof(RectTransform))]
@@ -149,21 +136,18 @@ namespace UnityEngine.UI
 		[Serializable] public class SliderEvent : UnityEvent<float> { }
 
 		[SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
-		[SerializeField] bool m_WholeNumbers;
 
 		public RectTransform handleRect { get; set; }
 		public Direction direction { get; set; }
 		public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 		public float minValue { get { return m_MinValue; } set { if (m_MinValue != value) { m_MinValue = value; Set(m_Value); } } }
 		public float maxValue { get { return m_MaxValue; } set { if (m_MaxValue != value) { m_MaxValue = value; Set(m_Value); } } }
-		public bool wholeNumbers { get { return m_WholeNumbers; } set { if (m_WholeNumbers != value) { m_WholeNumbers = value; Set(m_Value); } } }
-		public virtual float value { get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; } set { Set(value); } }
+		public virtual float value { get { return m_Value; } set { Set(value); } }
 
-		/// <summary>Clamps to the range (rounding for whole numbers) and reports a change through onValueChanged.</summary>
+		/// <summary>Clamps to the range and reports a change through onValueChanged.</summary>
 		protected virtual void Set(float input, bool sendCallback = true)
 		{
 			float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-			if (m_WholeNumbers) v = Mathf.Round(v);
 			if (m_Value == v) return;
 			m_Value = v;
 			if (sendCallback) onValueChanged.Invoke(v);
@@ -179,7 +163,6 @@ namespace UnityEngine.UI
 	public class InputField : Selectable, ISubmitHandler
 	{
 		public delegate char OnValidateInput(string text, int charIndex, char addedChar);
-		[Serializable] public class SubmitEvent : UnityEvent<string> { }
 
 		[SerializeField] string m_Text = "";
 		[NonSerialized] OnValidateInput m_OnValidateInput;
@@ -187,36 +170,11 @@ namespace UnityEngine.UI
 
 		public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
 		public OnValidateInput onValidateInput { get { return m_OnValidateInput; } set { m_OnValidateInput = value; } }
-		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
 		public bool isFocused { get { return m_AllowInput; } }
 
 		public void ActivateInputField() { if (isActiveAndEnabled && IsInteractable()) m_AllowInput = true; }
-		/// <summary>Ends the edit: the field loses focus and onEndEdit gets the text.</summary>
-		public void DeactivateInputField()
-		{
-			if (!m_AllowInput) return;
-			m_AllowInput = false;
-			onEndEdit.Invoke(m_Text);
-		}
 		public override void OnSelect(BaseEventData eventData) { base.OnSelect(eventData); ActivateInputField(); }
-		public override void OnDeselect(BaseEventData eventData) { DeactivateInputField(); base.OnDeselect(eventData); }
+		public override void OnDeselect(BaseEventData eventData) { m_AllowInput = false; base.OnDeselect(eventData); }
 		public virtual void OnSubmit(BaseEventData eventData) { if (!isFocused) ActivateInputField(); }
-
-		/// <summary>Stand-in only: keys typed into the focused field, as Unity's keyboard handling takes them. Each
-		/// character goes through onValidateInput (a '\0' result drops it); '\b' deletes the last one; '\n' or '\r' ends the edit.</summary>
-		public void TypeText(string input)
-		{
-			foreach (char ch in input)
-			{
-				if (!m_AllowInput) return;
-				if (ch == '\n' || ch == '\r') DeactivateInputField();
-				else if (ch == '\b') { if (m_Text.Length > 0) m_Text = m_Text.Substring(0, m_Text.Length - 1); }
-				else
-				{
-					char c = m_OnValidateInput != null ? m_OnValidateInput(m_Text, m_Text.Length, ch) : ch;
-					if (c != '\0') m_Text += c;
-				}
-			}
-		}
 	}
 }

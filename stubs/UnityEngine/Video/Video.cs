@@ -19,8 +19,6 @@ namespace UnityEngine.Video
 	public sealed class VideoPlayer : Behaviour
 	{
 		public VideoClip clip { get; set; }
-		public bool playOnAwake { get; set; } = true;
-		public bool isLooping { get; set; }
 		public VideoAudioOutputMode audioOutputMode { get; set; } = VideoAudioOutputMode.AudioSource;
 		List<float> _volumes = new List<float>();
 		[NonSerialized] bool _playing;
@@ -40,15 +38,14 @@ namespace UnityEngine.Video
 			_volumes[trackIndex] = volume;
 		}
 
-		internal override void EngineAwake() { if (playOnAwake) Play(); }
+		// Plays on awake and does not loop, as Unity's defaults have it.
+		internal override void EngineAwake() { Play(); }
 
 		internal override void EngineUpdate()
 		{
 			if (!_playing || clip == null) return;
 			_frame += Time.deltaTime * clip.frameRate;
-			if (_frame < clip.frameCount) return;
-			if (isLooping) _frame = 0;
-			else Stop();
+			if (_frame >= clip.frameCount) Stop();
 		}
 	}
 }
