@@ -124,7 +124,7 @@ public static class MainMenuScene
 	}
 
 	/// <summary>A button laid out in a column, its label localized, its click calling the screen.</summary>
-	static Button MenuButton(string label, int row, GameObject parent, UnityAction onClick)
+	internal static Button MenuButton(string label, int row, GameObject parent, UnityAction onClick)
 	{
 		GameObject go = Ui(label + " Button", parent.transform);
 		go.transform.localPosition = new Vector3(0f, -60f * row, 0f);
@@ -137,14 +137,14 @@ public static class MainMenuScene
 		return button;
 	}
 
-	static GameObject Node(string name, Transform parent)
+	internal static GameObject Node(string name, Transform parent)
 	{
 		var go = new GameObject(name);
 		go.transform.SetParent(parent, false);
 		return go;
 	}
 
-	static GameObject Ui(string name, Transform parent, bool active = true)
+	internal static GameObject Ui(string name, Transform parent, bool active = true)
 	{
 		var go = new GameObject(name, typeof(RectTransform));
 		go.transform.SetParent(parent, false);
@@ -152,7 +152,7 @@ public static class MainMenuScene
 		return go;
 	}
 
-	static MusicData Music(string name)
+	internal static MusicData Music(string name)
 	{
 		var data = ScriptableObject.CreateInstance<MusicData>();
 		data.Clip = new AudioClip { name = name, length = 120f };
@@ -160,20 +160,20 @@ public static class MainMenuScene
 		return data;
 	}
 
-	static AnimationClip Clip(string name, float length, params (float time, string function)[] events)
+	internal static AnimationClip Clip(string name, float length, params (float time, string function)[] events)
 	{
 		var clip = new AnimationClip { name = name, length = length };
 		foreach (var (time, function) in events) clip.AddEvent(new AnimationEvent { time = time, functionName = function });
 		return clip;
 	}
 
-	static void Animate(GameObject go, params AnimationClip[] clips)
+	internal static void Animate(GameObject go, params AnimationClip[] clips)
 	{
 		go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = clips };
 	}
 
 	/// <summary>A private serialized field, as the scene file sets it.</summary>
-	static void Set(object target, string field, object value)
+	internal static void Set(object target, string field, object value)
 	{
 		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}

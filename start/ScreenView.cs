@@ -4,20 +4,21 @@ using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class ScreenView
 {
 	public static string Describe()
 	{
-		var screens = new List<string>();
+		var screens = new List<ScreenState>();
 		foreach (ScreenState root in Object.FindObjectsOfType<ScreenState>().Where(s => s.ParentScreen == null))
-			for (ScreenState s = root; s != null; s = s.ChildScreen) screens.Add(s.name);
-		GameObject selected = EventSystem.current == null ? null : EventSystem.current.currentSelectedGameObject;
+			for (ScreenState s = root; s != null; s = s.ChildScreen) screens.Add(s);
+		// What the player sees selected: where the top open screen's navigation keeps its indicator.
+		GamepadUINavigation nav = screens.Count == 0 ? null : screens[screens.Count - 1].GamepadNav;
+		Selectable selected = nav == null ? null : nav.Current;
 		string label = selected == null ? null : Texts(selected.GetComponentsInChildren<Graphic>()).FirstOrDefault();
 		return "-- frame " + Time.frameCount + " --\n" +
-			"Screens: " + string.Join(" > ", screens) + "\n" +
+			"Screens: " + string.Join(" > ", screens.Select(s => s.name)) + "\n" +
 			"Selected: " + (selected == null ? "none" : label ?? selected.name) + "\n" +
 			"Texts: " + string.Join(" | ", Texts(Object.FindObjectsOfType<Graphic>()));
 	}
