@@ -22,6 +22,7 @@ public static class MainMenuScene
 		Engine.RegisterScene(Name, Build);
 		Engine.RegisterResource("UISelectionIndicator", () => Ui("UISelectionIndicator", null).AddComponent<Image>().gameObject);
 		Engine.RegisterResource("ScreenStates/Confirmation Panel", ConfirmationPanel);
+		PlayScreens.Register();
 	}
 
 	static void Build()
@@ -64,10 +65,11 @@ public static class MainMenuScene
 		Ui("Logo", menu.MenuRoot.transform).AddComponent<Image>();
 		menu.OptionsRoot = Ui("OptionsRoot", menu.MenuRoot.transform, false);
 		nav.initialSelection = MenuButton("Play", 0, menu.OptionsRoot, menu.PlayGame);
-		MenuButton("Settings", 1, menu.OptionsRoot, menu.OpenSettings);
-		MenuButton("Achievements", 2, menu.OptionsRoot, menu.OpenAchievements);
-		MenuButton("Credits", 3, menu.OptionsRoot, menu.OpenCredits);
-		MenuButton("Quit", 4, menu.OptionsRoot, menu.QuitGame);
+		MenuButton("Demo", 1, menu.OptionsRoot, menu.PlayDemo);
+		MenuButton("Settings", 2, menu.OptionsRoot, menu.OpenSettings);
+		MenuButton("Achievements", 3, menu.OptionsRoot, menu.OpenAchievements);
+		MenuButton("Credits", 4, menu.OptionsRoot, menu.OpenCredits);
+		MenuButton("Quit", 5, menu.OptionsRoot, menu.QuitGame);
 
 		// The splash: its animator's first clip starts the logo animation, which runs the controller splash,
 		// whose end hands over to the menu.

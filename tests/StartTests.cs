@@ -28,10 +28,10 @@ public class StartTests : World
 		Assert.Contains("Screens: Main Menu > Confirmation Panel", view);
 		Program.Apply("Return");
 		Frames(40);
-		Assert.Contains("Texts: Play | Settings | Achievements | Credits | Quit", ScreenView.Describe());
+		Assert.Contains("Texts: Play | Demo | Settings | Achievements | Credits | Quit", ScreenView.Describe());
 		Assert.Equal(0, PlayerPrefs.GetInt("ANALYTICS", 1));
 
-		foreach (string key in new[] { "DownArrow", "DownArrow", "DownArrow", "DownArrow" }) Program.Apply(key);
+		foreach (string key in new[] { "DownArrow", "DownArrow", "DownArrow", "DownArrow", "DownArrow" }) Program.Apply(key);
 		Assert.Contains("Selected: Quit", ScreenView.Describe());
 		Program.Apply("Return");
 		Assert.True(Engine.QuitRequested);

@@ -151,6 +151,8 @@ namespace UnityEngine
 				case Delegate d:
 					if (d.Target is Object target && map.TryGetValue(target, out object mapped) && d.GetInvocationList().Length == 1)
 						return Delegate.CreateDelegate(d.GetType(), mapped, d.Method);
+					if (d.Target is Events.ArgumentCall call)
+						return Delegate.CreateDelegate(d.GetType(), CopyObject(call, map), d.Method);
 					return d;
 			}
 			Type t = value.GetType();

@@ -20,11 +20,22 @@ namespace UnityEngine.Events
 		internal IEnumerable<Delegate> Calls() { return m_PersistentCalls.Concat(m_Calls).Where(d => !(d.Target is Object o) || o != null).ToArray(); }
 	}
 
+	/// <summary>A persistent call with the argument the scene file gives it; Instantiate copies it, rebinding the call.</summary>
+	internal abstract class ArgumentCall { }
+	internal sealed class ArgumentCall<T> : ArgumentCall
+	{
+		public UnityAction<T> call;
+		public T argument;
+		public void Invoke() { call(argument); }
+	}
+
 	[Serializable]
 	public class UnityEvent : UnityEventBase
 	{
 		/// <summary>Stand-in only: wires a listener as the scene file would (Unity does it in the inspector).</summary>
 		public void AddPersistentListener(UnityAction call) { m_PersistentCalls.Add(call); }
+		/// <summary>Stand-in only: wires a listener with a fixed argument, as the scene file would.</summary>
+		public void AddPersistentListener<T>(UnityAction<T> call, T argument) { m_PersistentCalls.Add((UnityAction)new ArgumentCall<T> { call = call, argument = argument }.Invoke); }
 		public void AddListener(UnityAction call) { m_Calls.Add(call); }
 		public void Invoke() { foreach (Delegate d in Calls()) ((UnityAction)d)(); }
 	}
@@ -32,7 +43,9 @@ namespace UnityEngine.Events
 	[Serializable]
 	public class UnityEvent<T0> : UnityEventBase
 	{
+		/// <summary>Stand-in only: wires a listener that takes no argument, as the scene file may.</summary>
+		public void AddPersistentListener(UnityAction call) { m_PersistentCalls.Add(call); }
 		public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
-		public void Invoke(T0 arg0) { foreach (Delegate d in Calls()) ((UnityAction<T0>)d)(arg0); }
+		public void Invoke(T0 arg0) { foreach (Delegate d in Calls()) if (d is UnityAction a) a(); else ((UnityAction<T0>)d)(arg0); }
 	}
 }
