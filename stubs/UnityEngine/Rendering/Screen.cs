@@ -32,7 +32,11 @@ namespace UnityEngine
 		public static int width { get { return _width; } }
 		public static int height { get { return _height; } }
 		public static Resolution currentResolution { get { return new Resolution { width = 1920, height = 1080, refreshRate = 60 }; } }
-		public static Resolution[] resolutions { get { return new[] { currentResolution }; } }
+		/// <summary>The display's modes: its own and the smaller sizes of its shape.</summary>
+		public static Resolution[] resolutions
+		{
+			get { return new[] { new Resolution { width = 1280, height = 720, refreshRate = 60 }, new Resolution { width = 1600, height = 900, refreshRate = 60 }, currentResolution }; }
+		}
 		public static FullScreenMode fullScreenMode { get { return _mode; } set { _mode = value; } }
 		public static bool fullScreen { get { return _mode != FullScreenMode.Windowed; } set { _mode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; } }
 		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate = 0) { SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed, preferredRefreshRate); }

@@ -32,7 +32,9 @@ namespace UnityEngine.Events
 	[Serializable]
 	public class UnityEvent<T0> : UnityEventBase
 	{
+		/// <summary>Stand-in only: wires a listener that takes no argument, as a scene file can (Unity does it in the inspector).</summary>
+		public void AddPersistentListener(UnityAction call) { m_PersistentCalls.Add(call); }
 		public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
-		public void Invoke(T0 arg0) { foreach (Delegate d in Calls()) ((UnityAction<T0>)d)(arg0); }
+		public void Invoke(T0 arg0) { foreach (Delegate d in Calls()) if (d is UnityAction call) call(); else ((UnityAction<T0>)d)(arg0); }
 	}
 }
