@@ -23,6 +23,7 @@ public static class MainMenuScene
 		Engine.RegisterResource("UISelectionIndicator", () => Ui("UISelectionIndicator", null).AddComponent<Image>().gameObject);
 		Engine.RegisterResource("ScreenStates/Confirmation Panel", ConfirmationPanel);
 		PlayScreens.Register();
+		SettingsScreens.Register();
 	}
 
 	static void Build()
