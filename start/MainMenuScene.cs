@@ -1,8 +1,8 @@
 // Part of the start: the MainMenu scene as its scene file would hold it, for the code to run and no more: the
-// persistent services the menu's code looks up, the main menu screen with its roots and buttons, the locale chooser,
-// the splash, and the prefabs the code loads by name (the selection indicator, the confirmation panel). The wiring a
-// scene holds (button clicks, UnityEvents, animation clips with their events) is given here as data. Art and sound are
-// blank placeholders.
+// persistent services the menu's code looks up (and the log tracker, which the code reaches only through statics), the
+// main menu screen with its roots and buttons, the locale chooser, the splash, and the prefabs the code loads by name
+// (the selection indicator, the confirmation panel). The wiring a scene holds (button clicks, UnityEvents, animation
+// clips with their events) is given here as data. Art and sound are blank placeholders.
 using System;
 using System.Reflection;
 using TMPro;
@@ -10,18 +10,20 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using ZenveTro.Debugger;
 
 public static class MainMenuScene
 {
 	public const string Name = "MainMenu";
 	/// <summary>The locale chooser's entries: the locales localization.dat lists.</summary>
-	static readonly string[] Locales = { "en", "fr", "es", "ru", "jp", "ko", "cn", "tw" };
+	internal static readonly string[] Locales = { "en", "fr", "es", "ru", "jp", "ko", "cn", "tw" };
 
 	public static void Register()
 	{
 		Engine.RegisterScene(Name, Build);
 		Engine.RegisterResource("UISelectionIndicator", () => Ui("UISelectionIndicator", null).AddComponent<Image>().gameObject);
 		Engine.RegisterResource("ScreenStates/Confirmation Panel", ConfirmationPanel);
+		ToolScreens.Register();
 	}
 
 	static void Build()
@@ -33,6 +35,10 @@ public static class MainMenuScene
 		var manager = localization.AddComponent<LocalizationManager>();
 		manager.SingleSpawnScript = localization.AddComponent<GuaranteeSingleSpawn>();
 		manager.MenuFontVariants = manager.GameplayFontVariants = fonts;
+
+		GameObject tracker = Node("LogTracker", null);
+		tracker.AddComponent<GuaranteeSingleSpawn>();
+		tracker.AddComponent<LogTracker>();
 
 		GameObject options = Node("OptionsInitializer", null);
 		options.AddComponent<GuaranteeSingleSpawn>();

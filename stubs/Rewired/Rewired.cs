@@ -347,7 +347,9 @@ namespace Rewired
 				internal readonly List<ControllerMap> _maps = new List<ControllerMap>();
 				internal MapHelper() { }
 
-				public IEnumerable<ControllerMap> GetAllMaps() { ReInput.Refresh(); return _maps; }
+				/// <summary>The player's maps, the enabled ones first: a lookup through them meets the bindings in use before
+				/// those of a layout switched off.</summary>
+				public IEnumerable<ControllerMap> GetAllMaps() { ReInput.Refresh(); return _maps.OrderBy(m => !m.enabled).ToList(); }
 
 				/// <summary>Loads the settings' default map for the category and layout (nothing if it has none), replacing the
 				/// player's map of that category and layout.</summary>

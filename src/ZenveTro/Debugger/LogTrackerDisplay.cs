@@ -42,5 +42,28 @@ namespace ZenveTro.Debugger
 
         [SerializeField]
         private GameObject LogViewScreen;
+
+        /// <summary>
+        /// Lists the messages logged so far, oldest first, one display each.
+        /// </summary>
+        private void Start()
+        {
+            for (int i = 0; i < LogTracker.Messages.Count; i++)
+            {
+                LogMessageDisplay display = Instantiate(LogMessageDisplayPrefab, logMessagesGroup.transform).GetComponent<LogMessageDisplay>();
+                display.Condition = LogTracker.Messages[i].logMessage;
+                display.Stacktrace = LogTracker.Messages[i].stackTrace;
+            }
+        }
+
+        public override void PopScreen()
+        {
+            base.PopScreen();
+
+            if (closedCallback != null)
+            {
+                closedCallback();
+            }
+        }
     }
 }
