@@ -22,6 +22,7 @@ public static class MainMenuScene
 		Engine.RegisterScene(Name, Build);
 		Engine.RegisterResource("UISelectionIndicator", () => Ui("UISelectionIndicator", null).AddComponent<Image>().gameObject);
 		Engine.RegisterResource("ScreenStates/Confirmation Panel", ConfirmationPanel);
+		ExtrasScreens.Register();
 	}
 
 	static void Build()
