@@ -26,6 +26,7 @@ public static class MainMenuScene
 		PlayScreens.Register();
 		SettingsScreens.Register();
 		ToolScreens.Register();
+		ExtrasScreens.Register();
 	}
 
 	static void Build()
