@@ -22,6 +22,7 @@ public static class MainMenuScene
 		Engine.RegisterScene(Name, Build);
 		Engine.RegisterResource("UISelectionIndicator", () => Ui("UISelectionIndicator", null).AddComponent<Image>().gameObject);
 		Engine.RegisterResource("ScreenStates/Confirmation Panel", ConfirmationPanel);
+		WorldScreens.Register();
 	}
 
 	static void Build()
@@ -103,7 +104,7 @@ public static class MainMenuScene
 		});
 	}
 
-	static GameObject ConfirmationPanel()
+	internal static GameObject ConfirmationPanel()
 	{
 		GameObject root = Ui("Confirmation Panel", null);
 		var nav = root.AddComponent<GamepadUINavigation>();
