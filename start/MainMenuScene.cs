@@ -27,6 +27,7 @@ public static class MainMenuScene
 		SettingsScreens.Register();
 		ToolScreens.Register();
 		ExtrasScreens.Register();
+		WorldScreens.Register();
 	}
 
 	static void Build()
@@ -113,7 +114,7 @@ public static class MainMenuScene
 		});
 	}
 
-	static GameObject ConfirmationPanel()
+	internal static GameObject ConfirmationPanel()
 	{
 		GameObject root = Ui("Confirmation Panel", null);
 		var nav = root.AddComponent<GamepadUINavigation>();
