@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -81,9 +80,6 @@ public class ToolScreensTests : World
 	[Fact]
 	public void AnErrorWithAnalyticsOnIsMailedOnce()
 	{
-		// A fresh run of the game starts LogTracker's statics afresh; the tests share one process.
-		foreach (var (field, value) in new (string, object)[] { ("_sendEmailCallback", null), ("_lastEmailedLog", null), ("_cooldown", 0), ("_cooldownIncrease", 10) })
-			typeof(LogTracker).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
 		Menu(2);
 		int sent = CrashMail.MailService.Sent.Count;
 		Debug.LogError("Something broke");

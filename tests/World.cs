@@ -1,10 +1,13 @@
 // Test helper: each test gets a fresh engine world (no objects, clock at zero) and its own empty data folder, with
-// the game's shipped data as streaming assets; errors and exceptions the game logs are collected.
+// the game's shipped data as streaming assets; errors and exceptions the game logs are collected. The tests share one
+// process, so the game's static state that a new run starts with is set back too.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
+using ZenveTro.Debugger;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -17,9 +20,19 @@ public abstract class World : IDisposable
 	{
 		Debug.WriteToConsole = false;
 		Engine.Reset();
+		Static(typeof(MainMenuScreen), "_firstLoadDone", false);
+		Static(typeof(LogTracker), "_sendEmailCallback", null);
+		Static(typeof(LogTracker), "_lastEmailedLog", null);
+		Static(typeof(LogTracker), "_cooldown", 0);
+		Static(typeof(LogTracker), "_cooldownIncrease", 10);
 		Directory.CreateDirectory(DataFolder);
 		Engine.SetDataFolders(DataFolder, Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
 		Application.logMessageReceived += Collect;
+	}
+
+	static void Static(Type type, string field, object value)
+	{
+		type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
 	}
 
 	void Collect(string message, string stackTrace, LogType type)
