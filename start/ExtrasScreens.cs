@@ -1,6 +1,5 @@
 // Part of the start: the main menu's Achievements and Credits screens as their prefabs would hold them, for the code to
 // run and no more. Art is a blank placeholder; texts are the English keys the code localizes.
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -36,8 +35,7 @@ public static class ExtrasScreens
 		GameObject root = Ui("Achievements", null);
 		root.AddComponent<GamepadUINavigation>();
 		var screen = root.AddComponent<AchievementsScreen>();
-		Animate(root, Clip("Open", 0.3f, (0.3f, "OnOpenComplete")), Clip("close", 0.3f, (0.3f, "OnCloseComplete")));
-		screen.Animator = root.GetComponent<Animator>();
+		screen.Animator = Opens(root);
 		// The menu sits with the screen's navigation, which moves through the elements and tells them of focus.
 		screen.InspectMenu = root.AddComponent<InspectionMenu>();
 		screen.InspectMenu.DynamicallyPlaceInfoVisualizer = false;
@@ -84,7 +82,7 @@ public static class ExtrasScreens
 		var screen = root.AddComponent<CreditsScreen>();
 		screen.CreditsStyle = CreditsScreen.Style.MainMenu;
 		// Cancel and Pause steer the credits (hold to pause, skip) instead of closing them.
-		typeof(ScreenState).GetField("popOnGamepadStart", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(screen, false);
+		Set(screen, "popOnGamepadStart", false);
 		GameObject canvas = Ui("Canvas", root.transform);
 		canvas.AddComponent<Canvas>();
 		screen.FadeGroup = canvas.AddComponent<CanvasGroup>();

@@ -142,10 +142,17 @@ public static class MainMenuScene
 		go.AddComponent<Image>();
 		var button = go.AddComponent<Button>();
 		button.onClick.AddPersistentListener(onClick);
-		GameObject text = Ui("Label", go.transform);
-		text.AddComponent<TextMeshProUGUI>().text = label;
-		text.AddComponent<UITextLocalizer>();
+		Label(label, go.transform);
 		return button;
+	}
+
+	/// <summary>A text whose key is localized.</summary>
+	internal static GameObject Label(string text, Transform parent)
+	{
+		GameObject go = Ui("Label", parent);
+		go.AddComponent<TextMeshProUGUI>().text = text;
+		go.AddComponent<UITextLocalizer>();
+		return go;
 	}
 
 	internal static GameObject Node(string name, Transform parent)
@@ -183,9 +190,18 @@ public static class MainMenuScene
 		go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = clips };
 	}
 
-	/// <summary>A private serialized field, as the scene file sets it.</summary>
+	/// <summary>An AnimatedScreenState's animator: it opens, and its close trigger ("close") leads to the close.</summary>
+	internal static Animator Opens(GameObject root)
+	{
+		Animate(root, Clip("Open", 0.3f, (0.3f, "OnOpenComplete")), Clip("close", 0.3f, (0.3f, "OnCloseComplete")));
+		return root.GetComponent<Animator>();
+	}
+
+	/// <summary>A private serialized field (of the class or a base class), as the scene file sets it.</summary>
 	internal static void Set(object target, string field, object value)
 	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+		FieldInfo info = null;
+		for (Type type = target.GetType(); info == null; type = type.BaseType) info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
+		info.SetValue(target, value);
 	}
 }

@@ -1,7 +1,6 @@
 // Part of the start: the screens for playing that the main menu pushes by name, as their prefabs would hold them: the
 // save slot list ("Load Game"), the hero choice ("Choose Hero") and the brightness prompt before a new game
 // ("Brightness Prompt"), with the hero skin data their cards use. Art is a blank placeholder.
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -37,8 +36,7 @@ public static class PlayScreens
 		GameObject root = Ui("Load Game", null);
 		root.AddComponent<GamepadUINavigation>();
 		var screen = root.AddComponent<LoadGameScreen>();
-		Animate(root, Clip("Open", 0.3f, (0.3f, "OnOpenComplete")), Clip("close", 0.3f, (0.3f, "OnCloseComplete")));
-		screen.Animator = root.GetComponent<Animator>();
+		screen.Animator = Opens(root);
 		GameObject canvas = Ui("Canvas", root.transform);
 		canvas.AddComponent<Canvas>();
 		screen.MenuCanvasGroup = canvas.AddComponent<CanvasGroup>();
@@ -105,21 +103,13 @@ public static class PlayScreens
 		return go.AddComponent<Button>();
 	}
 
-	static GameObject Label(string text, Transform parent)
-	{
-		GameObject go = Ui("Label", parent);
-		go.AddComponent<TextMeshProUGUI>().text = text;
-		go.AddComponent<UITextLocalizer>();
-		return go;
-	}
-
 	static GameObject ChooseHero()
 	{
 		GameObject root = Ui("Choose Hero", null);
 		var nav = root.AddComponent<GamepadUINavigation>();
 		var screen = root.AddComponent<ChooseHeroScreen>();
 		// Cancel is the screen's own: it closes by animation and calls the caller back.
-		typeof(ScreenState).GetField("popOnGamepadStart", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(screen, false);
+		Set(screen, "popOnGamepadStart", false);
 		Animate(root, Clip("Appear", 0.3f, (0.3f, "OnAppearComplete")), Clip("Close", 0.3f, (0.3f, "OnCloseComplete")), Clip("Selected", 0.5f, (0.5f, "OnCloseComplete")));
 		GameObject canvas = Ui("Canvas", root.transform);
 		canvas.AddComponent<Canvas>();
@@ -153,8 +143,7 @@ public static class PlayScreens
 		GameObject root = Ui("Brightness Prompt", null);
 		var nav = root.AddComponent<GamepadUINavigation>();
 		var screen = root.AddComponent<BrightnessPromptScreen>();
-		Animate(root, Clip("Open", 0.3f, (0.3f, "OnOpenComplete")), Clip("close", 0.3f, (0.3f, "OnCloseComplete")));
-		screen.Animator = root.GetComponent<Animator>();
+		screen.Animator = Opens(root);
 		screen.AssistInfoText = AssistInfoText;
 		screen.AssistInfoConfirmText = "OK";
 		screen.RefStyle = BrightnessPromptScreen.ReferenceStyle.Shape;

@@ -24,8 +24,7 @@ public static class SettingsScreens
 	{
 		GameObject root = Root("Settings", out GamepadUINavigation nav, out GameObject canvas);
 		var screen = root.AddComponent<SettingsScreen>();
-		Animate(root, Clip("Open", 0.3f, (0.3f, "OnOpenComplete")), Clip("close", 0.3f, (0.3f, "OnCloseComplete")));
-		screen.Animator = root.GetComponent<Animator>();
+		screen.Animator = Opens(root);
 		screen.DiscordUrl = "https://discord.com/";
 		nav.initialSelection = MenuButton("Audio", 0, canvas, screen.Click_Audio);
 		MenuButton("Video", 1, canvas, screen.Click_Video);
@@ -133,9 +132,7 @@ public static class SettingsScreens
 		go.transform.localPosition = new Vector3(0f, -60f * row, 0f);
 		var slider = go.AddComponent<Slider>();
 		slider.onValueChanged.AddPersistentListener(onChanged);
-		GameObject text = Ui("Label", go.transform);
-		text.AddComponent<TextMeshProUGUI>().text = label;
-		text.AddComponent<UITextLocalizer>();
+		Label(label, go.transform);
 		return slider;
 	}
 
@@ -151,9 +148,7 @@ public static class SettingsScreens
 		fade.CanvasGroupToFade = group;
 		var anim = go.AddComponent<UISimpleAnim>();
 		anim.Duration = 0.2f;
-		GameObject text = Ui("Label", go.transform);
-		text.AddComponent<TextMeshProUGUI>().text = "More Info";
-		text.AddComponent<UITextLocalizer>();
+		Label("More Info", go.transform);
 		return anim;
 	}
 }

@@ -37,8 +37,7 @@ public static class ToolScreens
 		GameObject root = Ui("Change Locale", null);
 		root.AddComponent<GamepadUINavigation>();
 		var screen = root.AddComponent<ChangeLocaleScreen>();
-		Animate(root, Clip("Open", 0.3f, (0.3f, "OnOpenComplete")), Clip("close", 0.3f, (0.3f, "OnCloseComplete")));
-		screen.Animator = root.GetComponent<Animator>();
+		screen.Animator = Opens(root);
 		GameObject canvas = Ui("Canvas", root.transform);
 		canvas.AddComponent<Canvas>();
 		screen.Options = new Selectable[Locales.Length];

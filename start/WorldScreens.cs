@@ -3,7 +3,6 @@
 // its navigation and canvas, buttons wired to its Click_ methods, and animation clips with the events it waits for.
 // Art is a blank placeholder; texts are the English keys the code localizes. The world's scenes are level design and
 // are not here, so the start does not reach these screens; tests push them as the game does.
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -37,7 +36,7 @@ public static class WorldScreens
 		var nav = root.AddComponent<GamepadUINavigation>();
 		var screen = root.AddComponent<SaveGameScreen>();
 		// Only its buttons answer; a cancel would leave the caller waiting.
-		KeepOnCancel(screen);
+		Set(screen, "popOnGamepadStart", false);
 		Animate(root, Clip("Open", 0.3f, (0.3f, "OnOpenAnimDone")), Clip("Close", 0.3f, (0.3f, "OnCloseAnimDone")));
 		screen.PanelAnimator = root.GetComponent<Animator>();
 		screen.CloseAnimation = "Close";
@@ -95,7 +94,7 @@ public static class WorldScreens
 		var nav = root.AddComponent<GamepadUINavigation>();
 		var screen = root.AddComponent<DialogueSelectScreen>();
 		// Only a choice closes it; the cutscene waits for one.
-		KeepOnCancel(screen);
+		Set(screen, "popOnGamepadStart", false);
 		var options = new FontSizeSelectionIndicator[DialogueOptions];
 		for (int i = 0; i < options.Length; i++)
 		{
@@ -128,7 +127,7 @@ public static class WorldScreens
 		var nav = root.AddComponent<GamepadUINavigation>();
 		var screen = root.AddComponent<GameOverScreen>();
 		// A cancel would close it with no choice made, and the death flow waits for one.
-		KeepOnCancel(screen);
+		Set(screen, "popOnGamepadStart", false);
 		screen.Animator = Opens(root);
 		screen.AssistInfoText = "Having trouble? Assists can be turned on from the pause menu's options.";
 		screen.AssistInfoConfirmText = "OK";
@@ -200,7 +199,7 @@ public static class WorldScreens
 		root.AddComponent<GamepadUINavigation>();
 		var screen = root.AddComponent<CreditsScreen>();
 		// Cancel is held to pause the roll, not to leave it.
-		KeepOnCancel(screen);
+		Set(screen, "popOnGamepadStart", false);
 		screen.CreditsStyle = CreditsScreen.Style.GameComplete;
 		screen.BackdropImage = Ui("Backdrop", canvas).AddComponent<Image>();
 		screen.BackdropImage.color = Color.clear;
@@ -242,13 +241,6 @@ public static class WorldScreens
 		return root;
 	}
 
-	/// <summary>An AnimatedScreenState's animator: it opens, and its close trigger leads to the close.</summary>
-	static Animator Opens(GameObject root)
-	{
-		Animate(root, Clip("Open", 0.3f, (0.3f, "OnOpenComplete")), Clip("close", 0.3f, (0.3f, "OnCloseComplete")));
-		return root.GetComponent<Animator>();
-	}
-
 	/// <summary>A button in a column whose click passes its row to the screen, as a scene wires a call with an int
 	/// argument.</summary>
 	static Button Choice(string label, int row, Transform parent, UnityAction<int> onClick)
@@ -282,11 +274,5 @@ public static class WorldScreens
 		Button button = MenuButton(label, row, parent.gameObject, onClick);
 		button.GetComponentInChildren<UITextLocalizer>().Type = UITextLocalizer.TextLocalizerType.FontOnly;
 		return button.GetComponentInChildren<TMP_Text>();
-	}
-
-	/// <summary>A screen that a cancel or pause press does not pop (ScreenState's popOnGamepadStart off).</summary>
-	static void KeepOnCancel(ScreenState screen)
-	{
-		typeof(ScreenState).GetField("popOnGamepadStart", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(screen, false);
 	}
 }

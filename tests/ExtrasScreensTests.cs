@@ -1,21 +1,9 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class ExtrasScreensTests : World
 {
-	/// <summary>The menu with its locale chosen and its analytics prompt answered, so nothing else opens over it.</summary>
-	static MainMenuScreen OpenMenu()
-	{
-		PlayerPrefs.SetString("locale", "en");
-		PlayerPrefs.SetInt("ANALYTICS", 0);
-		MainMenuScene.Register();
-		SceneManager.LoadScene(MainMenuScene.Name);
-		Frames(1);
-		return Object.FindObjectOfType<MainMenuScreen>();
-	}
-
 	/// <summary>The achievements from the menu: the one unlocked in the preferences shows its unlocked sprite, the
 	/// others locked, a locked hidden one "???"; moving shows the selected one's name and description; Cancel closes.</summary>
 	[Fact]
@@ -23,7 +11,7 @@ public class ExtrasScreensTests : World
 	{
 		PlayerPrefs.SetString("ACHIEVEMENTS", "COLLECTION_GEMS_10");
 		AchievementManager.InitializeAchievements();
-		OpenMenu().OpenAchievements();
+		OpenMenu(1).OpenAchievements();
 		Frames(30);
 		var elements = Object.FindObjectsOfType<AchievementInspectionElement>();
 		Assert.Equal(12, elements.Length);
@@ -44,7 +32,7 @@ public class ExtrasScreensTests : World
 	[Fact]
 	public void CreditsFadeInScrollFasterOnConfirmSkipOnPauseAndClose()
 	{
-		OpenMenu().OpenCredits();
+		OpenMenu(1).OpenCredits();
 		var credits = Object.FindObjectOfType<CreditsScreen>();
 		Frames(30);
 		Assert.DoesNotContain("Credits", ScreenView.Describe().Split('\n').Last());

@@ -9,15 +9,11 @@ public class PlayScreensTests : World
 {
 	/// <summary>The menu as a returning player reaches it: locale and analytics answered, the options shown. The
 	/// loading scene, which is level design, is an empty one here, to see that the game asks for it.</summary>
-	void OpenMenu()
+	void OpenMenuToPlay()
 	{
 		SaveData.WipeLoadedData();
 		Engine.RegisterScene("LoadingScreen", () => new GameObject("Loading"));
-		PlayerPrefs.SetString("locale", "en");
-		PlayerPrefs.SetInt("ANALYTICS", 0);
-		MainMenuScene.Register();
-		SceneManager.LoadScene(MainMenuScene.Name);
-		Frames(600);
+		OpenMenu(600);
 	}
 
 	/// <summary>Presses the keys, then lets a screen's open or close animation run.</summary>
@@ -45,7 +41,7 @@ public class PlayScreensTests : World
 	[Fact]
 	public void EmptySlotStartsANewGameWithTheChosenHeroAfterTheBrightnessPrompt()
 	{
-		OpenMenu();
+		OpenMenuToPlay();
 		Assert.Contains("Texts: Start New Game | Start New Game | Start New Game | Back", Press("Return"));
 		Assert.Contains("Screens: Main Menu > Load Game > Choose Hero\nSelected: barbar", Press("Return"));
 		Assert.Contains("Screens: Main Menu > Load Game > Choose Hero > Brightness Prompt", Press("Return"));
@@ -61,7 +57,7 @@ public class PlayScreensTests : World
 	public void ValidSlotShowsItsSaveAndLoadsIt()
 	{
 		Save("SLOT_1", 4, 5);
-		OpenMenu();
+		OpenMenuToPlay();
 		Press("Return");
 		SaveSlotEntry card = Card("Slot 2");
 		Assert.Equal(SaveSlotEntry.SlotType.Valid, card.Type);
@@ -83,7 +79,7 @@ public class PlayScreensTests : World
 		Save("SLOT_1", 2, 3);
 		SaveData.LoadFromDisk("SLOT_1", false, null);
 		SaveData.ExclusiveAutosaveToDisk(false, "Checkpoint A");
-		OpenMenu();
+		OpenMenuToPlay();
 		Assert.Contains("Selected: Autosave", Press("Return"));
 		Press("Return");
 		Assert.Equal("Checkpoint A", SaveData.CheckpointName);
@@ -94,7 +90,7 @@ public class PlayScreensTests : World
 	public void CopyGoesToTheFirstEmptySlot()
 	{
 		Save("SLOT_1", 4, 5);
-		OpenMenu();
+		OpenMenuToPlay();
 		Press("Return");
 		Assert.Contains("Selected: Copy", Press("DownArrow", "DownArrow", "RightArrow"));
 		Assert.Contains("Selected: Lv. 4", Press("Return"));
@@ -106,7 +102,7 @@ public class PlayScreensTests : World
 	public void EraseAsksThenBacksTheSlotUpAndErasesIt()
 	{
 		Save("SLOT_0", 3, 3);
-		OpenMenu();
+		OpenMenuToPlay();
 		Press("Return");
 		Assert.Contains("Texts: Are you sure you want to erase Slot 1? | Erase | Cancel", Press("DownArrow", "RightArrow", "RightArrow", "Return"));
 		Assert.Contains("Screens: Main Menu > Load Game\n", Press("UpArrow", "Return"));
@@ -118,7 +114,7 @@ public class PlayScreensTests : World
 	[Fact]
 	public void BackAndCancelCloseLoadGame()
 	{
-		OpenMenu();
+		OpenMenuToPlay();
 		Press("Return");
 		Assert.Contains("Screens: Main Menu\nSelected: Play", Press("X"));
 		Press("Return");
@@ -129,7 +125,7 @@ public class PlayScreensTests : World
 	[Fact]
 	public void DemoChoosesAHeroOrCancelsBackToTheMenu()
 	{
-		OpenMenu();
+		OpenMenuToPlay();
 		Assert.Contains("Screens: Main Menu > Choose Hero", Press("DownArrow", "Return"));
 		Assert.Contains("Screens: Main Menu\nSelected: Demo", Press("X"));
 		Assert.True(Object.FindObjectOfType<MainMenuScreen>().MenuCanvasGroup.interactable);
@@ -145,7 +141,7 @@ public class PlayScreensTests : World
 	[Fact]
 	public void BrightnessSliderSetsBrightAndInfoOpensThePanel()
 	{
-		OpenMenu();
+		OpenMenuToPlay();
 		Press("DownArrow", "Return");
 		Press("Return");
 		Press("RightArrow");

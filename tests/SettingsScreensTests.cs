@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -107,12 +106,7 @@ public class SettingsScreensTests : World
 	/// <summary>The menu without the locale chooser and the crash report prompt, and Settings opened from it.</summary>
 	ScreenState OpenSettings()
 	{
-		PlayerPrefs.SetString("locale", "en");
-		PlayerPrefs.SetInt("ANALYTICS", 0);
-		MainMenuScene.Register();
-		SceneManager.LoadScene(MainMenuScene.Name);
-		Frames(1);
-		Object.FindObjectOfType<MainMenuScreen>().OpenSettings();
+		OpenMenu(1).OpenSettings();
 		Frames(20);
 		return Object.FindObjectOfType<SettingsScreen>();
 	}

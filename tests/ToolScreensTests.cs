@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using ZenveTro.Debugger;
@@ -9,17 +8,6 @@ using ZenveTro.Debugger;
 /// screen pushes them, and the log tracker's crash report.</summary>
 public class ToolScreensTests : World
 {
-	/// <summary>The MainMenu scene on a folder where the locale and the analytics answer are stored, at its menu.</summary>
-	static MainMenuScreen Menu(int frames = 600)
-	{
-		PlayerPrefs.SetString("locale", "en");
-		PlayerPrefs.SetInt("ANALYTICS", 1);
-		MainMenuScene.Register();
-		SceneManager.LoadScene(MainMenuScene.Name);
-		Frames(frames);
-		return Object.FindObjectOfType<MainMenuScreen>();
-	}
-
 	static string Screens() { return ScreenView.Describe().Split('\n')[1]; }
 
 	/// <summary>Picking the WASD layout makes the game name that layout's keys; Default names its own again; Cancel
@@ -27,7 +15,7 @@ public class ToolScreensTests : World
 	[Fact]
 	public void TheKeyboardLayoutPickedNamesItsKeysAndCancelCloses()
 	{
-		Menu().PushScreen("Keybindings");
+		OpenMenu(600).PushScreen("Keybindings");
 		Frames(2);
 		Program.Apply("DownArrow");
 		Program.Apply("Return");
@@ -44,7 +32,7 @@ public class ToolScreensTests : World
 	[Fact]
 	public void AHighlightedLocalePreviewsAndAClickedOneIsKept()
 	{
-		Menu().PushScreen("Change Locale");
+		OpenMenu(600).PushScreen("Change Locale");
 		Frames(30);
 		Assert.Contains("Selected: en", ScreenView.Describe());
 		Program.Apply("DownArrow");
@@ -61,7 +49,7 @@ public class ToolScreensTests : World
 	[Fact]
 	public void TheLogViewerListsTheTrackedMessagesAndReportsItsClose()
 	{
-		MainMenuScreen menu = Menu(2);
+		MainMenuScreen menu = OpenMenu(2);
 		Debug.LogWarning("A warning to list");
 		var viewer = (LogTrackerDisplay)menu.PushScreen("Log Tracker");
 		bool closed = false;
@@ -80,7 +68,8 @@ public class ToolScreensTests : World
 	[Fact]
 	public void AnErrorWithAnalyticsOnIsMailedOnce()
 	{
-		Menu(2);
+		OpenMenu(2);
+		PlayerPrefs.SetInt("ANALYTICS", 1);
 		int sent = CrashMail.MailService.Sent.Count;
 		Debug.LogError("Something broke");
 		Frames(30);

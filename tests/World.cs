@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using ZenveTro.Debugger;
 
@@ -41,6 +42,17 @@ public abstract class World : IDisposable
 	}
 
 	protected static void Frames(int count) { Engine.Run(count); }
+
+	/// <summary>The MainMenu scene as a returning player starts it: locale chosen, crash-report prompt answered.</summary>
+	protected static MainMenuScreen OpenMenu(int frames)
+	{
+		PlayerPrefs.SetString("locale", "en");
+		PlayerPrefs.SetInt("ANALYTICS", 0);
+		MainMenuScene.Register();
+		SceneManager.LoadScene(MainMenuScene.Name);
+		Frames(frames);
+		return UnityEngine.Object.FindObjectOfType<MainMenuScreen>();
+	}
 
 	public void Dispose()
 	{
