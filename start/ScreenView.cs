@@ -15,7 +15,7 @@ public static class ScreenView
 			for (ScreenState s = root; s != null; s = s.ChildScreen) screens.Add(s);
 		// What the player sees selected: where the top open screen's navigation keeps its indicator.
 		GamepadUINavigation nav = screens.Count == 0 ? null : screens[screens.Count - 1].GamepadNav;
-		Selectable selected = nav == null ? null : nav.Current;
+		Selectable selected = nav == null || nav.Current == null || !nav.Current.gameObject.activeInHierarchy ? null : nav.Current;
 		string label = selected == null ? null : Texts(selected.GetComponentsInChildren<Graphic>()).FirstOrDefault();
 		return "-- frame " + Time.frameCount + " --\n" +
 			"Screens: " + string.Join(" > ", screens.Select(s => s.name)) + "\n" +
