@@ -119,7 +119,7 @@ public static class MainMenuScene
 		GameObject root = Ui("Confirmation Panel", null);
 		var nav = root.AddComponent<GamepadUINavigation>();
 		var panel = root.AddComponent<ConfirmationPanelScreen>();
-		Animate(root, Clip("Open", 0.3f, (0.3f, "OnOpenAnimDone")), Clip("Close", 0.3f, (0.3f, "OnCloseAnimDone")));
+		PanelOpens(root);
 		panel.CloseAnim = "Close";
 		GameObject canvas = Ui("Canvas", root.transform);
 		canvas.AddComponent<Canvas>();
@@ -194,6 +194,13 @@ public static class MainMenuScene
 	internal static Animator Opens(GameObject root)
 	{
 		Animate(root, Clip("Open", 0.3f, (0.3f, "OnOpenComplete")), Clip("close", 0.3f, (0.3f, "OnCloseComplete")));
+		return root.GetComponent<Animator>();
+	}
+
+	/// <summary>A panel's animator: it opens, and its "Close" state closes it, each ending in the event the panel waits for.</summary>
+	internal static Animator PanelOpens(GameObject root)
+	{
+		Animate(root, Clip("Open", 0.3f, (0.3f, "OnOpenAnimDone")), Clip("Close", 0.3f, (0.3f, "OnCloseAnimDone")));
 		return root.GetComponent<Animator>();
 	}
 

@@ -37,8 +37,7 @@ public static class WorldScreens
 		var screen = root.AddComponent<SaveGameScreen>();
 		// Only its buttons answer; a cancel would leave the caller waiting.
 		Set(screen, "popOnGamepadStart", false);
-		Animate(root, Clip("Open", 0.3f, (0.3f, "OnOpenAnimDone")), Clip("Close", 0.3f, (0.3f, "OnCloseAnimDone")));
-		screen.PanelAnimator = root.GetComponent<Animator>();
+		screen.PanelAnimator = PanelOpens(root);
 		screen.CloseAnimation = "Close";
 		screen.MapMenuPauseTag = SimplePauser.ALT_TAG;
 		screen.PromptText = Text("Prompt", canvas, "Rest and save?");
@@ -58,8 +57,7 @@ public static class WorldScreens
 		GameObject root = Screen("Item Pickup", out Transform canvas);
 		var nav = root.AddComponent<GamepadUINavigation>();
 		var screen = root.AddComponent<ItemPickupScreen>();
-		Animate(root, Clip("Open", 0.3f, (0.3f, "OnOpenAnimDone")), Clip("Close", 0.3f, (0.3f, "OnCloseAnimDone")));
-		screen.PanelAnimator = root.GetComponent<Animator>();
+		screen.PanelAnimator = PanelOpens(root);
 		screen.CloseAnimation = "Close";
 		screen.PickupPanel = (RectTransform)Ui("Pickup Panel", canvas).transform;
 		screen.ItemNameText = Text("Item Name", screen.PickupPanel, null);
@@ -77,8 +75,7 @@ public static class WorldScreens
 		GameObject root = Screen("Read Sign", out Transform canvas);
 		var nav = root.AddComponent<GamepadUINavigation>();
 		var screen = root.AddComponent<ReadSignScreen>();
-		Animate(root, Clip("Open", 0.3f, (0.3f, "OnOpenAnimDone")), Clip("Close", 0.3f, (0.3f, "OnCloseAnimDone")));
-		screen.PanelAnimator = root.GetComponent<Animator>();
+		screen.PanelAnimator = PanelOpens(root);
 		screen.CloseAnimation = "Close";
 		screen.BGImage = Ui("Background", canvas).AddComponent<Image>();
 		screen.DefaultBGSprite = new Sprite { name = "Sign Background" };
