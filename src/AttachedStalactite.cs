@@ -152,9 +152,9 @@ public class AttachedStalactite : MonoBehaviour, IPausable
 
         if (shakesound_cooldown <= 0f)
         {
-            // The pitch range is scaled by the sfx volume, and sound is limited to once per
+            // The volume is scaled by the sfx volume, and sound is limited to once per
             // SFX_BLOCK_DURATION though shaking runs every ShakeInterval.
-            _audio.PlayOneShot(ShakeSfx, ShakeVolume, ShakePitchRange * AudioSfxController.GetSfxVolume());
+            _audio.PlayOneShot(ShakeSfx, ShakeVolume * AudioSfxController.GetSfxVolume(), ShakePitchRange);
             shakesound_cooldown = SFX_BLOCK_DURATION;
         }
     }
