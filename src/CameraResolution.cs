@@ -16,9 +16,9 @@ public class CameraResolution : MonoBehaviour
 			// Screen-height scale against the 160-pixel native height, e.g. 1080 gives 6.75 times
 			// 70 = 472.5.
 			scale = Screen.height / nativeresolution.y * 70; 	
-			// Static and multiplied, so a second Awake compounds the value instead of resetting
+			// Static, so each Awake sets the value from scale rather than compounding
 			// it.
-			pixelstounits *= scale;
+			pixelstounits = scale;
 			lCamera.orthographicSize = (Screen.height / 2.0f) / pixelstounits;
 		}
 	}
