@@ -190,6 +190,7 @@ public class ContextualDialogQuipManager : MonoBehaviour, IPausable {
         // _mostRecentQuip.
         _mostRecentQuip = quip;
         
+        _backupDialogPos = null;
         _runningQuip = true;
         _nextQuipEntry = 0;
         startNextEntry();
@@ -202,9 +203,9 @@ public class ContextualDialogQuipManager : MonoBehaviour, IPausable {
         if ( !ignoreCutscenes && GlobalStats.globstats.NumberCutscenesRunning > 0 ) return;
         if ( !quipOk( quip ) || !companionOk( quip ) ) return;
 
+        runQuip( quip );
         // Cleared to null on calls without a position, so an earlier fallback is not reused.
         _backupDialogPos = backupDialogPos;
-        runQuip( quip );
     }
 
     private void showCurrentEntry() {
