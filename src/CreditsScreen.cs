@@ -251,7 +251,7 @@ public class CreditsScreen : ScreenState
 
     private void updateScroll()
     {
-        ScrollViewParent.SetAnchoredY(Easing.Linear(_currentStageTimer.Duration - _currentStageTimer.TimeRemaining, _initialYPos, FinalYPos, _currentStageTimer.Duration));
+        ScrollViewParent.SetAnchoredY(Easing.Linear(_currentStageTimer.Duration - _currentStageTimer.TimeRemaining, _initialYPos, FinalYPos - _initialYPos, _currentStageTimer.Duration));
     }
 
     private void updateFadeOut()
