@@ -85,7 +85,7 @@ public class Cutscene_Flashback : CutsceneBehavior, IPausable
         GlobalEvents.SendEvent(new SaveGameEvent());
 
         //move pip back
-        SaveData.CurrentRoomName = FlashbackOriginScene;
+        SaveData.CurrentRoomName = loadLevel;
 
         // Loading begins before the save is written to disk and the shared room-switch scene is
         // loaded.
