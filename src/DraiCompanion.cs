@@ -73,6 +73,7 @@ public class Companion : MonoBehaviour, IPausable
     private CompanionAttackedEvent _attackedEvent;
     private bool _didPauseFollowInPlace;
     private int _needsIdle;
+    private bool _listenersRemoved;
 
     private const string FOLLOWING_ANIM_KEY = "Following";
     private const string GROUNDED_ANIM_KEY = "Grounded";
@@ -265,9 +266,10 @@ public class Companion : MonoBehaviour, IPausable
         // resume later; a forced stop clears both.
         if (!_paused || force)
         {
-            // This also drops the SAVE, room switch, attack and recharge listeners added in Awake,
-            // and they are not added again.
+            // This also drops the SAVE, room switch, attack and recharge listeners added in Awake;
+            // they are added again when following starts.
             GlobalEvents.RemoveAllListenersForOwner(this);
+            _listenersRemoved = true;
             GlobalEvents.SendEvent(new CompanionFollowingEvent(false, gameObject));
             GlobalStats.globstats.SetCompanionKey("");
         }
@@ -818,8 +820,23 @@ public class Companion : MonoBehaviour, IPausable
         _targetPos = _leader.GetTargetCompanionPosition();
         handleStep(_leader.GetNextCompanionStep(true));
 
-        // The enemy hit and kill listeners are added only on a fresh start; a resumed companion
-        // still has them, because a paused stop did not remove them.
+        // Listeners dropped by an earlier stop are added again here.
+        if (_listenersRemoved)
+        {
+            _listenersRemoved = false;
+            GlobalEvents.Listen("SAVE", this, onSave);
+            GlobalEvents.Listen("POST_ROOM_SWITCH", this, onPostRoomTransition);
+            GlobalEvents.Listen("COMPANION_ATTACK", this, onCompanionAttack);
+            GlobalEvents.Listen("COMPANION_RECHARGE", this, onRecharge);
+            if (_paused)
+            {
+                GlobalEvents.Listen("EnemyHurt", this, onDamageEnemy);
+                GlobalEvents.Listen("monsterkill", this, onKillEnemy);
+            }
+        }
+
+        // The enemy hit and kill listeners are added here on a fresh start; a companion resumed
+        // from a paused stop still has them, because that stop did not remove them.
         if (!_paused)
         {
             GlobalEvents.Listen("EnemyHurt", this, onDamageEnemy);
