@@ -156,7 +156,9 @@ public class Firefly : MonoBehaviour, IPausable, PipFood
 			
 			PlayerReference.PipAnchorTransform.SetPosition2D(pip);
 			
-			_stateTimer.Paused = true;
+			if (_stateTimer != null) {
+				_stateTimer.Paused = true;
+			}
 		}
 	}
 	
