@@ -320,14 +320,15 @@ public class GeneralAncientBlobBrain : NPCBrain
         topcrush_randomizer = UnityEngine.Random.Range(topcrushrange.X, topcrushrange.Y);
 
         // By operator precedence this is (life <= 47% and grounded and not yet exploded once) or
-        // (life <= 3% and not currently exploded). The first explosion waits for the boss to be on
+        // (life <= 3% and not currently exploded or exploding). The first explosion waits for the boss to be on
         // the ground; the low-health one does not.
-        if ((float)_npcid.life / _npcid.maxlife <= 0.47f && _moveForward.grounded == true && !has_exploded_1 || (float)_npcid.life / _npcid.maxlife <= 0.03f && !is_exploded)
+        if ((float)_npcid.life / _npcid.maxlife <= 0.47f && _moveForward.grounded == true && !has_exploded_1 || (float)_npcid.life / _npcid.maxlife <= 0.03f && !is_exploded && !has_exploded_2)
         {
             if (!has_exploded_1)
             {
                 has_exploded_1 = true;
             }
+            has_exploded_2 = true;
             _anim.Play("ancientblob_body_explodeground_anim");
             _audioSource.pitch = 0.7f + UnityEngine.Random.Range(0f, 0.4f);
             _audioSource.PlayOneShot(blobland2, UnityEngine.Random.Range(0.95f, 1.1f) * AudioSfxController.GetSfxVolume());
@@ -1031,6 +1032,7 @@ public class GeneralAncientBlobBrain : NPCBrain
         // from -2.5.
         timer_recenter_rune = 1f;
         is_exploded = true;
+        has_exploded_2 = false;
         spring.connectedAnchor = new Vector2(0, -2.5f);
     }
 
