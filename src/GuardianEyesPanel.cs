@@ -25,6 +25,7 @@ public class GuardianEyesPanel : MonoBehaviour
 
 	private void OnHideComplete()
 	{
+		_createdRenderer = null;
 		EyesUiElement.gameObject.SetActive(false);
 	}
 
