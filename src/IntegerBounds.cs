@@ -15,8 +15,8 @@ public struct IntegerBounds {
 
 	public int MinX { get { return X; } set { X = value; } }
 	public int MinY { get { return Y; } set { Y = value; } }
-	public int MaxX { get { return X + Width; } set { Width = value - X + 1; } }
-	public int MaxY { get { return Y + Height; } set { Height = value - Y + 1; } }
+	public int MaxX { get { return X + Width; } set { Width = value - X; } }
+	public int MaxY { get { return Y + Height; } set { Height = value - Y; } }
 
 	public IntegerBounds(int x, int y, int width, int height) {
 		X = x;
