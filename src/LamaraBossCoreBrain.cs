@@ -219,7 +219,10 @@ public class LamaraBossCoreBrain : NPCBrain
 
     public void HaltActions()
     {
-        _irisAnimator.Reset();
+        if (_irisAnimator != null)
+        {
+            _irisAnimator.Reset();
+        }
         _anim.Reset();
         ChargeParticles.IsAttacking = false;
         _attacking.Value = false;
