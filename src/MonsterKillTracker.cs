@@ -123,6 +123,7 @@ public class MonsterKillTracker : MonoBehaviour, IPausable {
 				foreach(PooledObject soul in _souls) {
 					soul.Release();
 				}
+				_souls.Clear();
 			}
 		}
 	}
