@@ -41,6 +41,7 @@ public class MovingPlatform : MonoBehaviour, IPausable, Switchable {
         if (RoomLoadingManager.GetCurrentRoomName() == gameObject.scene.name)
         {
             ResetPlatform();
+            transform.SetPosition2D(_movementPoints[0].WorldPosition);
             InitializePath();
         }
     }
