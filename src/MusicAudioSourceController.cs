@@ -141,6 +141,7 @@ public class MusicAudioSourceController : MonoBehaviour
     private bool _changingVolumeMultiplier = false;
 
     private float _previousVolumeMultiplier;
+    private float _fadeStartVolumeMultiplier;
     private float _targetVolumeMultiplier;
     private float _volumeMultFadeOutTime;
     private float _volumeMultFadeBackInTime;
@@ -160,7 +161,7 @@ public class MusicAudioSourceController : MonoBehaviour
             {
                 // Example: going from 1 to 0.2 over 2 s, at t = 1 the value is 1 + (0.2 - 1) × 0.5
                 // = 0.6.
-                _currentVolumeMultiplier = Easing.Linear(_t, _previousVolumeMultiplier, _targetVolumeMultiplier - _previousVolumeMultiplier, _volumeMultFadeOutTime);
+                _currentVolumeMultiplier = Easing.Linear(_t, _fadeStartVolumeMultiplier, _targetVolumeMultiplier - _fadeStartVolumeMultiplier, _volumeMultFadeOutTime);
             }
             // staying at new volume
             else if (_volumeMultDuration < 0f || _t < _volumeMultFadeOutTime + _volumeMultDuration)
@@ -266,6 +267,7 @@ public class MusicAudioSourceController : MonoBehaviour
         // If a change is called during another one, the first baseline is kept, so the fade
         // returns to the level from before both changes and not to a value from mid-fade.
         _previousVolumeMultiplier = _changingVolumeMultiplier ? _previousVolumeMultiplier : _currentVolumeMultiplier;
+        _fadeStartVolumeMultiplier = _currentVolumeMultiplier;
         _targetVolumeMultiplier = multiplier;
         _volumeMultFadeOutTime = fadeOutTime;
         _volumeMultFadeBackInTime = fadeBackInTime;
