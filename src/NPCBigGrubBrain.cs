@@ -193,6 +193,7 @@ public class NPCBigGrubBrain : NPCBrain
 					Debug.LogWarning("Jumping during charge?");
 				}
 				this._moveForward.deceleration = this.ChargeStopFriction;
+				this._lookBelow.CanChangeDirection = true;
 				this._isCharging = false;
 				this._npcid.attackpower = this.touchDamage;
 			}
