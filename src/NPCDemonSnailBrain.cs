@@ -34,6 +34,7 @@ public class NPCDemonSnailBrain : NPCBrain
 	protected override void Awake()
 	{
 		base.Awake();
+		_defaultMaterial = _spriteRenderer.sharedMaterial;
 		AddAction(breatheAction, 1, 1);
 		_deathDelayTimer = new Timer(1.5f, false, false, onDeathComplete);
 	}
