@@ -71,11 +71,11 @@ public class NPCEarthElementalBrain : NPCBrain
 
 	void onShot()
 	{
-		// The shot in progress still fires after the counter reaches zero; pausing only stops
-		// further ticks.
+		// Once the counter reaches zero the timer is paused and no further shot fires.
 		if (_remainingShots <= 0)
 		{
 			_shotTimer.Paused = true;
+			return;
 		}
 
 		// Without a launcher each shot is aimed at the player; with one, the launcher decides the
