@@ -347,6 +347,10 @@ public class NPCNemahBossSkeletonBrain : NPCBrain
         _onJumper = false;
 
         WhirlwindDamager.SetActive(false);
+        if(_whirlwinding){
+            togglePlatformCollision(false);
+        }
+        _rigidbody.gravityScale = _defaultGravity;
         _whirlwinding = false;
         _throwCooldown.resetAndStart();
         _whirlwindCooldown.resetAndStart();
