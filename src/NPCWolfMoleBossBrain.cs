@@ -403,6 +403,7 @@ public class NPCWolfMoleBossBrain : NPCBrain
         _attemptMoveToAttackTimer.update();
         _standardCooldown.update();
         _counterAttackInvincibilityTimer.update();
+        _counterAttackCounterResetTimer.update();
 
         //update dig speed
         if (_digTimer.IsRunning)
@@ -814,7 +815,7 @@ public class NPCWolfMoleBossBrain : NPCBrain
         _anim.Play(AttackAnimName);
         _moveForward.deceleration = 0.98f;
         _moveForward.speed = AttackBoost;
-        _moveForward.rigi.velocity = new Vector2(AttackBoost, 0);
+        _moveForward.rigi.velocity = new Vector2(AttackBoost * _moveForward.dir, 0);
         _attacking = true;
         _walking.Value = false;
 
