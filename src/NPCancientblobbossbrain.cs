@@ -71,6 +71,7 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 	private bool has_teletopcrushed_before;
 	private bool has_exploded_1;
 	private bool has_exploded_2;
+	private bool is_dead;
 	public bool is_exploded;
 	private bool regenerating;
 	private int minion_count;
@@ -295,9 +296,10 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 		}
 		// Ground explosion fires once when life first drops to 47% or less while grounded, guarded
 		// by has_exploded_1. It also fires at 3% or less whenever the body is not already
-		// exploded, and that second branch is not limited to once.
-		if ((float)npcid.life / (float)npcid.maxlife <= 0.47f && moveforward.grounded && !has_exploded_1 || (float)npcid.life / (float)npcid.maxlife <= 0.03f && !is_exploded)
+		// exploded or exploding, and that second branch can fire again after each reform.
+		if ((float)npcid.life / (float)npcid.maxlife <= 0.47f && moveforward.grounded && !has_exploded_1 || (float)npcid.life / (float)npcid.maxlife <= 0.03f && !is_exploded && !has_exploded_2)
 		{
+			has_exploded_2 = true;
 			if (!has_exploded_1)
 			{
 				has_exploded_1 = true;
@@ -360,6 +362,7 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 		if (regenerating && (minimum_regen_time <= 0f && rune_was_hurt_this_regen && (float)npcid.life / (float)npcid.maxlife >= 0.06f || (regenerating && npcid.life >= npcid.maxlife)) || (regenerating && minimum_regen_time <= 0f && (float)npcid.life / (float)npcid.maxlife >= 0.25f && current_boss_phase >= 3))
 		{
 			is_exploded = false;
+			has_exploded_2 = false;
 			regenerating = false;
 			spriterenderer.enabled = true;
 			anim.Play("ancientblob_body_reappear_anim");
@@ -611,8 +614,9 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 		}
 		// Death: rewards and events are sent, remaining summoned minions are destroyed, then the
 		// object itself. actiondelay 666 keeps the scheduler idle for the rest of this step.
-		if (npcid.life <= 0)
+		if (npcid.life <= 0 && !is_dead)
 		{
+			is_dead = true;
 			spriterenderer.enabled = false;
 			actionchoice = 0;
 			actiondelay = 666f;
