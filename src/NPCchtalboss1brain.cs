@@ -818,6 +818,7 @@ public class NPCchtalboss1brain : MonoBehaviour, IPausable
             }
 
             npcid.Damage(num, target.gameObject);
+            invincibility = 15f;
         }
 
         if (target.gameObject.tag == "trap" && invincibility <= 0f)
