@@ -452,19 +452,20 @@ public class NemahDraiBossBrain : NPCBrain
         {
             _prevFlyingActionIndex++;
             // At the end of the sequence the index wraps. It may also rotate to the next flying
-            // state, but the state read above is the old one.
+            // state, which is then read again.
             if (_prevFlyingActionIndex >= state.ActionSequence.Length)
             {
                 if (AlternateFlyingStatesWhenPoolEnd)
                 {
-                    _prevFlyingState++;
-                    if (_prevFlyingState >= _availableFlyingStates.Count)
+                    int nextPos = _availableFlyingStates.IndexOf(_prevFlyingState) + 1;
+                    if (nextPos >= _availableFlyingStates.Count)
                     {
-                        _prevFlyingState = 0;
+                        nextPos = 0;
                     }
-                    // _prevFlyingState is used here as a position in the list, while
-                    // setActionState takes it as a raw state index.
+                    // The list position is turned back into a raw state index for setActionState.
+                    _prevFlyingState = _availableFlyingStates[nextPos];
                     setActionState(_prevFlyingState);
+                    state = FlyingActionStates[CurrentActionState];
                 }
                 _prevFlyingActionIndex = 0;
             }
@@ -1123,12 +1124,11 @@ public class NemahDraiBossBrain : NPCBrain
         int calcMagicCount = counts.NumMagic;
 
         // In half-grouped mode each visit adds half of that element's count. Example: NumFire 5
-        // adds 2, 2, then 1. When the count is 1, fireVal is 0 and the count never drops, so every
-        // count must be 0 or at least 2.
-        int fireVal = halfGrouped ? calcFireCount / 2 : 1;
-        int iceVal = halfGrouped ? calcIceCount / 2 : 1;
-        int darkVal = halfGrouped ? calcDarkCount / 2 : 1;
-        int magicVal = halfGrouped ? calcMagicCount / 2 : 1;
+        // adds 2, 2, then 1. A count of 1 adds 1 at a time.
+        int fireVal = halfGrouped ? Mathf.Max(1, calcFireCount / 2) : 1;
+        int iceVal = halfGrouped ? Mathf.Max(1, calcIceCount / 2) : 1;
+        int darkVal = halfGrouped ? Mathf.Max(1, calcDarkCount / 2) : 1;
+        int magicVal = halfGrouped ? Mathf.Max(1, calcMagicCount / 2) : 1;
 
         // The loop runs until every element's count is used up. It cycles through elements in a
         // random direction starting from a random one, and skips elements whose count is already
@@ -1335,8 +1335,9 @@ public class NemahDraiBossBrain : NPCBrain
         _shotCount++;
 
         projectile spawned = SkullShotLauncher.ProjectilePrefab.PooledRetain(new Vector3(SkullShotLauncher.transform.position.x, SkullShotLauncher.transform.position.y, transform.position.z));
-        // This is a fixed leftward speed; only the sprite scale follows facing.
-        spawned.GetComponent<Rigidbody2D>().velocity = new Vector2(-4.2f, 0f);
+        // The speed starts against facing, as the Chtal bosses' skull does; speed and sprite scale
+        // both follow facing.
+        spawned.GetComponent<Rigidbody2D>().velocity = new Vector2(-4.2f * _moveForward.dir, 0f);
         spawned.transform.SetScaleX(_moveForward.dir);
         spawned.OnDestroyedCallback = onProjectileDestroyed;
         _spawnedProjectiles.Add(spawned.gameObject);
