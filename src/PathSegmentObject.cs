@@ -72,12 +72,22 @@ public class PathSegmentObject : MonoBehaviour
         return _getLocalPositionAtTimeCallback(t, durationMult, childCount, duration);
     }
 
+    private float getLocalTotalDistance(int childCount)
+    {
+        float total = 0f;
+
+        for (int i=0; i<childCount-1; i++)
+            total += Vector2.Distance(transform.GetChild(i).localPosition, transform.GetChild(i + 1).localPosition);
+
+        return total;
+    }
+
     private Vector2 getLocalPositionAtTimeSafe(float t, float durationMult, int childCount, float duration)
     {
         float total = 0f;
         // Eased distance is walked along the polyline. Example: points (0,0), (2,0), (2,3) give a
         // total of 5. An eased value of 3 is one third along the second leg, at (2,1).
-        float dStep = _easingDelegate(t, 0f, TotalDistance, duration);
+        float dStep = _easingDelegate(t, 0f, getLocalTotalDistance(childCount), duration);
         
         for (int i=1; i<childCount; i++)
         {
@@ -114,7 +124,7 @@ public class PathSegmentObject : MonoBehaviour
             if (endTime * i / (childCount - 1) > currentTime)
             {
                 Vector3 dPos = current.localPosition - last.localPosition;
-                float dStep = _easingDelegate(t, 0f, TotalDistance, duration);
+                float dStep = _easingDelegate(t, 0f, getLocalTotalDistance(childCount), duration);
                 return last.localPosition + dPos.normalized * (dStep - total);
             }
 
