@@ -21,9 +21,12 @@ public class PauseListener : MonoBehaviour {
 
 	void pause(EventNotifier.Event e) {
 		PauseEvent pe = e as PauseEvent;
+		if (!isAffected(pe.PauseGroup)) {
+			return;
+		}
 		bool wasZero = _currentPausedLayers == 0;
 
-		// Every pause adds its group value, whatever this listener's PauseGroup is.
+		// Only pauses that affect this listener add their group value.
 		_currentPausedLayers += (uint) pe.PauseGroup;
 		
 		if (wasZero && OnPause != null) {

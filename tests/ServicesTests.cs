@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -76,6 +77,19 @@ public class ServicesTests : World
 		Assert.False(PauseController.UserPaused);
 		Assert.True(physics.enabled);
 		Assert.Equal("resume opt", heard[heard.Count - 1]);
+
+		// A listener for the user's pause only is not held by a sequence's pause and release.
+		var userOnly = room.AddComponent<PauseListener>();
+		userOnly.PauseGroup = PauseController.PauseGroup.UserPause;
+		userOnly.OnPause = new PauseListener.PauseListenerCallback();
+		userOnly.OnResume = new PauseListener.PauseListenerCallback();
+		userOnly.OnPause.AddListener(tag => heard.Add("user pause " + tag));
+		userOnly.OnResume.AddListener(tag => heard.Add("user resume " + tag));
+		PauseController.BeginSequence("ROOM_SWITCH");
+		PauseController.EndSequence("ROOM_SWITCH");
+		PauseController.UserPause("opt");
+		PauseController.UserResume("opt");
+		Assert.Equal(new[] { "user pause opt", "user resume opt" }, heard.Where(h => h.StartsWith("user")));
 	}
 
 	/// <summary>The audio settings screen's master slider stores the volume and applies it; after a restart without a
