@@ -59,10 +59,13 @@ namespace PelreTix.Lighting
             {
                 if (!lights[i].enabled)
                 {
-                    lights[i].enabled = false;
                     lights[i] = lights[nlights - 1];
                     nlights--;
                     i--;
+                }
+                else
+                {
+                    lights[i].enabled = false;
                 }
             }
 
