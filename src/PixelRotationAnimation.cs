@@ -22,7 +22,7 @@ public class PixelRotationAnimation : MonoBehaviour, IPausable
 	{
 		if(_running)
 		{
-			_rot += RotationSpeed * Time.fixedDeltaTime;
+			_rot += RotationDirection * RotationSpeed * Time.fixedDeltaTime;
 			updateRot();
 		}
 	}
