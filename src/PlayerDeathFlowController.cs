@@ -458,8 +458,8 @@ public class PlayerDeathFlowController : MonoBehaviour
 			var percentComplete = _stepTimer.TimeRemaining / duration;
 			var newSize = Mathf.Lerp(endSize, startSize, percentComplete);
 			SpotlightCenter.sizeDelta = new Vector2(newSize, newSize);
-			SpotlightCenter.anchorMin = new Vector2(Mathf.Lerp(minStartAnchor.x, minEndAnchor.x, percentComplete), Mathf.Lerp(minStartAnchor.y, minEndAnchor.y, percentComplete));
-			SpotlightCenter.anchorMax = new Vector2(Mathf.Lerp(maxStartAnchor.x, maxEndAnchor.x, percentComplete), Mathf.Lerp(maxStartAnchor.y, maxEndAnchor.y, percentComplete));
+			SpotlightCenter.anchorMin = new Vector2(Mathf.Lerp(minEndAnchor.x, minStartAnchor.x, percentComplete), Mathf.Lerp(minEndAnchor.y, minStartAnchor.y, percentComplete));
+			SpotlightCenter.anchorMax = new Vector2(Mathf.Lerp(maxEndAnchor.x, maxStartAnchor.x, percentComplete), Mathf.Lerp(maxEndAnchor.y, maxStartAnchor.y, percentComplete));
 			yield return null;
 		}
 	}
