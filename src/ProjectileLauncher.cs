@@ -75,6 +75,7 @@ public class ProjectileLauncher : MonoBehaviour
     {
         if (XDirFromScale)
         {
+            launchPos.x += (Mathf.Sign(transform.lossyScale.x) - 1) * launchDir.x * pattern.LaunchDistance;
             launchDir.x *= Mathf.Sign(transform.lossyScale.x);
         }
         
