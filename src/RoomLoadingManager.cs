@@ -545,6 +545,11 @@ public class RoomLoadingManager : MonoBehaviour, MapAccessor
                 if(op == null)
                 {
                     Debug.LogWarning("Unable to load scene " + quadName + ", probably needs to be added to build settings!");
+                    _scenesToLoad--;
+                    if(!_initialLoadDone)
+                    {
+                        _initialRoomsToLoad--;
+                    }
                     return;
                 }
                 op.completed += (op2 => 
