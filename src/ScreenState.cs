@@ -73,7 +73,7 @@ public class ScreenState : MonoBehaviour, IPausable
 			// Child canvases ordered 0 to 99 draw one above the parent; others add their own
 			// order, so a parent at 5 and a child at 150 give 155.
 			int parentSortingOrder = canvas == null ? 0 : canvas.sortingOrder;
-			if (childDisablesCanvas)
+			if (childDisablesCanvas && canvas != null)
 				canvas.gameObject.SetActive(false);	
 
 			var newPage = Instantiate(prefab);
@@ -142,7 +142,7 @@ public class ScreenState : MonoBehaviour, IPausable
 
 	private void OnChildScreenPopped()
 	{
-		if (childDisablesCanvas)
+		if (childDisablesCanvas && canvas != null)
 			canvas.gameObject.SetActive(true);
 		
 		if (GamepadNav != null)
