@@ -268,9 +268,9 @@ public class VorgaBossBrain : NPCBrain {
          }
       }
 
-      // Punch does not check hasActionInCurrentState, so it is chosen whenever its cooldown is
-      // done, even in states that don't list it.
-      if (_actionChoice == 0 && _punchCooldown != null && _punchCooldown.Completed) {
+      // Punch is chosen whenever its cooldown is done and the current state lists it.
+      if (_actionChoice == 0 && _punchCooldown != null && _punchCooldown.Completed
+         && hasActionInCurrentState((int)VorgaAction.Punch)) {
          _actionChoice = (int)VorgaAction.Punch;
       }
       
@@ -415,7 +415,8 @@ public class VorgaBossBrain : NPCBrain {
       }
       _anim.Play(SpitEnergyBallAnim);
       _attacking.Value = true;
-      _spitCooldown.resetAndStart();
+      _spitCooldown.reset(CurrentState.SpitCooldown);
+      _spitCooldown.start();
       // The short delay only starts after _attacking clears (see UpdateActionDelay).
       ActionDelay = 0.1f;
    }
