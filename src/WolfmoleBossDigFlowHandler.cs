@@ -391,6 +391,7 @@ public class WolfmoleBossDigFlowHandler : MonoBehaviour, IPausable
     {
         // Pausing the timer keeps the boss from reappearing after death.
         _inGroundTimer.Paused = true;
+        _fallingRocksTelegraphTimer.Paused = true;
         GlobalEvents.SendEvent(new flashEvent(), false);
         for (int i = 0; i < _fallingRockSpawners.Length; i++)
         {
