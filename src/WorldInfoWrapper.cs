@@ -45,10 +45,10 @@ public static class WorldInfoWrapper
 				if (obj is string)
 				{
 					string jsonData = DataGatherer.GatherData(obj as string);
-					loadedSuccessfully = true;
 					try
 					{
 						worldInfo = JsonConvert.DeserializeObject<WorldInfo>(jsonData);
+						loadedSuccessfully = worldInfo != null;
 					}
 					catch (Exception ex)
 					{
