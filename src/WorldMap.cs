@@ -8,7 +8,7 @@ using UnityEngine;
 public class WorldMap : MonoBehaviour
 {
 	public bool ZoomedOut { get { return _mapZoomedOut; } }
-	public string CurrentHighlightRoomName { get { if ( _grid == null ) return null; var coord = _grid.MapCoordAtPos( _currentPos.X, _currentPos.Y ); if ( coord.LevelQuad == null ) return null; return coord.LevelQuad.name; } }
+	public string CurrentHighlightRoomName { get { if ( _grid == null ) return null; if ( _currentPos.X < 0 || _currentPos.Y < 0 || _currentPos.X >= _grid.Width || _currentPos.Y >= _grid.Height ) return null; var coord = _grid.MapCoordAtPos( _currentPos.X, _currentPos.Y ); if ( coord.LevelQuad == null ) return null; return coord.LevelQuad.name; } }
 	/// <summary>
 	/// Null when the cursor is off the grid or the room is unexplored, so unvisited rooms can't be
 	/// inspected.
