@@ -35,9 +35,10 @@ public class barbarhead : MonoBehaviour, IPausable
 
     public void SetAnimController(RuntimeAnimatorController animatorController)
     {
-        // Saved on every call, even when the argument is null. A second call overwrites the saved
-        // default with the current replacement.
-        this._defaultHeadAnimatorController = this.headanim.runtimeAnimatorController;
+        // Saved only on the first call, so later calls keep the head's original controller as the
+        // default.
+        if (this._defaultHeadAnimatorController == null)
+            this._defaultHeadAnimatorController = this.headanim.runtimeAnimatorController;
         if (animatorController != null)
         {
             this.headanim.runtimeAnimatorController = animatorController;
