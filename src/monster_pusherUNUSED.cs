@@ -17,7 +17,7 @@ public class monster_pusherUNUSED : MonoBehaviour {
                 }
                 if (new_monster_positionY != 0)
                 {   
-                    target.gameObject.transform.SetX(new_monster_positionY);
+                    target.gameObject.transform.SetY(new_monster_positionY);
                 }
         }
 	}
