@@ -615,7 +615,7 @@ public class player : MonoBehaviour, IPausable
             }
 
             // Create an upwards splash when moving on Y axis through water.
-            if (controller.moving.y != 0 && water_fx_timer <= 0.14f)
+            if (controller.moving.y != 0 && water_fx_timer <= 0)
             {
                 Instantiate(river_splash_fx, new Vector2(transform.position.x, GroundCollider.transform.position.y + 0.6f), Quaternion.identity);
                 audiosource.pitch = 0.75f + UnityEngine.Random.Range(0, 0.25f);
