@@ -47,6 +47,7 @@ public class projectile : MonoBehaviour, IPausable, HeroAttackInterface
 
 	public float accelerate_that_much;
 	public float acceleration_value;
+	private float _initialAccelerateThatMuch;
 
 	public float lifespan;
 
@@ -84,6 +85,7 @@ public class projectile : MonoBehaviour, IPausable, HeroAttackInterface
     {
         anim = GetComponent<Animator>();
 		_rigidbody = GetComponent<Rigidbody2D>();
+		_initialAccelerateThatMuch = accelerate_that_much;
 		
 		// For a short time after spawning, solid hits are ignored so the projectile does not
 		// collide with the ground it spawned in.
@@ -160,6 +162,7 @@ public class projectile : MonoBehaviour, IPausable, HeroAttackInterface
 		_patternT = 0;
 		_pattern = null;
 		_bounceCount = 0;
+		accelerate_that_much = _initialAccelerateThatMuch;
 	}
 
 	private void OnTriggerEnter2D(Collider2D target)
@@ -185,7 +188,7 @@ public class projectile : MonoBehaviour, IPausable, HeroAttackInterface
 				}
 			}
 			//if we didn't hit an object because of bouncing or invincibility or (not colliding with enemies yet we hit an enemy), try to check for a blocker
-			if (BlockedByAffinity != NPCID.Affinity.None && targetLayer != 9)
+			if (BlockedByAffinity != NPCID.Affinity.None && (!CollideWithEnemies || targetLayer != 9))
 			{
 				var npc = target.GetComponent<NPCID>();
 				if (npc != null && npc.DamageAffinity == BlockedByAffinity)
