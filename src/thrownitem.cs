@@ -421,6 +421,8 @@ public class thrownitem : MonoBehaviour, IPausable, PipFood
 		awayfromcamera = false;
 		t = 0f;
 		eaten = 0;
+		timer = 0f;
+		bouncecount = 0;
 		chaseSet = false;
 		_wentOutsideBounds = false;
 		Rigidbody.isKinematic = false;
