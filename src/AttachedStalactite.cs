@@ -182,7 +182,7 @@ public class AttachedStalactite : MonoBehaviour, IPausable
         TriggerCollider.enabled = false;
         PhysicalCollider.enabled = false;
 
-		FallingStalactite spawned = Instantiate(PrefabToDrop, transform.position, Quaternion.identity) as FallingStalactite;
+		FallingStalactite spawned = Instantiate(PrefabToDrop, transform.position, Quaternion.identity);
 		spawned.OnDestructionCallback += fallenStalactiteDestroyed;
 
         if (ResetMode == ResetStyle.OnDestruction)

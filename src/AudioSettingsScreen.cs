@@ -53,7 +53,7 @@ public class AudioSettingsScreen : ScreenState
         {
             MenuAudioSfxHelper.PlaySettingChanged();
             // Converts the step back to volume, e.g. step 37 × 2 = 74.
-            OptionsValues.ChangeMasterVolume(Mathf.RoundToInt(MasterVolumeSlider.value * (float)VolumeIncrement));
+            OptionsValues.ChangeMasterVolume(Mathf.RoundToInt(MasterVolumeSlider.value * VolumeIncrement));
         }
     }
 
@@ -62,7 +62,7 @@ public class AudioSettingsScreen : ScreenState
         if (_didOpen)
         {
             MenuAudioSfxHelper.PlaySettingChanged();
-            OptionsValues.ChangeMusicVolume(Mathf.RoundToInt(MusicVolumeSlider.value * (float)VolumeIncrement));
+            OptionsValues.ChangeMusicVolume(Mathf.RoundToInt(MusicVolumeSlider.value * VolumeIncrement));
         }
     }
 
@@ -71,7 +71,7 @@ public class AudioSettingsScreen : ScreenState
         if (_didOpen)
         {
             MenuAudioSfxHelper.PlaySettingChanged();
-            OptionsValues.ChangeSfxVolume(Mathf.RoundToInt(SfxVolumeSlider.value * (float)VolumeIncrement));
+            OptionsValues.ChangeSfxVolume(Mathf.RoundToInt(SfxVolumeSlider.value * VolumeIncrement));
         }
     }
 
@@ -80,7 +80,7 @@ public class AudioSettingsScreen : ScreenState
         if (_didOpen)
         {
             MenuAudioSfxHelper.PlaySettingChanged();
-            OptionsValues.ChangeDialogVolume(Mathf.RoundToInt(DialogVolumeSlider.value * (float)VolumeIncrement));
+            OptionsValues.ChangeDialogVolume(Mathf.RoundToInt(DialogVolumeSlider.value * VolumeIncrement));
         }
     }
 

@@ -73,7 +73,7 @@ public class BrightnessPromptScreen : AnimatedScreenState
         if (_setupDone)
         {
             MenuAudioSfxHelper.PlaySettingChanged();
-            OptionsValues.ChangeBrightness(Mathf.RoundToInt(BrightnessSlider.value * (float)BrightnessIncrement));
+            OptionsValues.ChangeBrightness(Mathf.RoundToInt(BrightnessSlider.value * BrightnessIncrement));
             updateBrightnessRef();
         }
     }
@@ -129,13 +129,13 @@ public class BrightnessPromptScreen : AnimatedScreenState
             int num = Mathf.Clamp(Mathf.RoundToInt((float)PlayerPrefs.GetInt("BRIGHT", 10) / (float)BrightnessIncrement), 0, 10);
             // The dark shape's gray rises from 0 at level 0 to MaxDarkColor at level 10, e.g. 5 →
             // 0.1 with the default 0.2.
-            float num2 = (float)num / 10f * MaxDarkColor;
+            float num2 = num / 10f * MaxDarkColor;
             Color black = Color.black;
             black.r = num2;
             black.g = num2;
             black.b = num2;
             DarkShapeReference.color = black;
-            num2 = (float)num / 10f * MaxLightColor;
+            num2 = num / 10f * MaxLightColor;
             // The light shape starts at 1 - MaxLightColor and reaches 1 at level 10, e.g. level 0
             // → 0.8 and level 5 → 0.9.
             num2 = Mathf.Min(1f - MaxLightColor + num2, 1f);

@@ -86,7 +86,7 @@ public class CompanionStaminaBar : MonoBehaviour
 	{
 		int maxStamina = _companion.MaxStamina;
 		// Example: LengthPerStamina 1 and MaxStamina 75 give a bar of 75 and a rect width of 77.
-		int barLength = Mathf.RoundToInt(LengthPerStamina * (float)maxStamina);
+		int barLength = Mathf.RoundToInt(LengthPerStamina * maxStamina);
 		_rectTransform.sizeDelta = new Vector2(barLength + 2, _rectTransform.sizeDelta.y);
 		StaminaBar.Bar.TargetLength = barLength;
 		float percent = 1f;

@@ -83,7 +83,7 @@ public class ControlsImage : ControlsVisual, IPausable
 			}
 			// The X offset is half of (width − OffsetFromNativeDiff), scaled, in
 			// OffsetFromNativeDir. Example: width 20, diff 0.16, scale 1, dir -1 give −9.92.
-			IconImage.transform.SetLocalX((component.sizeDelta.x - OffsetFromNativeDiff) * NativeSizeScale / 2f * (float)OffsetFromNativeDir);
+			IconImage.transform.SetLocalX((component.sizeDelta.x - OffsetFromNativeDiff) * NativeSizeScale / 2f * OffsetFromNativeDir);
 		}
 		_t = 0f;
 		// Update does nothing until Configure has run.

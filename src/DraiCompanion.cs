@@ -161,7 +161,7 @@ public class Companion : MonoBehaviour, IPausable
     {
         addAccessoryIfNecessary();
         bool hasOverride = overrideDelay >= 0f;
-        Timer.TimerCallback callback = skipToMiddle ? (Timer.TimerCallback)beginFollowHelperSkipToMiddle : beginFollowingHelper;
+        Timer.TimerCallback callback = skipToMiddle ? beginFollowHelperSkipToMiddle : beginFollowingHelper;
         // A negative overrideDelay means no override, so the default delay of 3.2 seconds applies;
         // an override of 0 is still honoured.
         _followFromLoadTimer = new Timer(hasOverride ? overrideDelay : FOLLOW_FROM_LOAD_DELAY, false, true, callback);

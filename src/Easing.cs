@@ -26,9 +26,9 @@ public static class Easing {
 	public static EasingDelegate GetFunction(Function function, Flow flow) {
 		switch (function) {
 			case Function.Quadratic:
-				return flow == Flow.In ? QuadEaseIn : flow == Flow.Out ? (EasingDelegate)QuadEaseOut : QuadEaseInOut;
+				return flow == Flow.In ? QuadEaseIn : flow == Flow.Out ? QuadEaseOut : QuadEaseInOut;
 			case Function.Sine:
-				return flow == Flow.In ? SineEaseIn : flow == Flow.Out ? (EasingDelegate)SineEaseOut : SineEaseInOut;
+				return flow == Flow.In ? SineEaseIn : flow == Flow.Out ? SineEaseOut : SineEaseInOut;
 			default:
 				return Linear;
 		}

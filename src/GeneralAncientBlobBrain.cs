@@ -158,7 +158,7 @@ public class GeneralAncientBlobBrain : NPCBrain
             }
 
             if (_stateHandler != null)
-                _stateHandler.AddState(i, onEnterState, null, Mathf.RoundToInt((float)state.HpThreshold / 100 * _npcid.life));
+                _stateHandler.AddState(i, onEnterState, null, Mathf.RoundToInt(state.HpThreshold / 100 * _npcid.life));
         }
     }
 

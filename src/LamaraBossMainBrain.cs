@@ -429,11 +429,11 @@ public class LamaraBossMainBrain : NPCBrain
 			{
 				// Staggers the cores one interval apart. Example: three living cores with an
 				// interval of 4 start at 0, 4 and 8 seconds, and the action delay becomes 12.
-				currentState.Cores[i].EnableCoreWatch((float)num * this.CoreWatchEnableInterval, this.CoreWatchEnableInterval);
+				currentState.Cores[i].EnableCoreWatch(num * this.CoreWatchEnableInterval, this.CoreWatchEnableInterval);
 				num++;
 			}
 		}
-		this.ActionDelay = (float)num * this.CoreWatchEnableInterval;
+		this.ActionDelay = num * this.CoreWatchEnableInterval;
 	}
 
 	private void tentacleBashLeftAction()
@@ -479,7 +479,7 @@ public class LamaraBossMainBrain : NPCBrain
 		// Uses the top of both ranges so the next action waits for the longest possible laser
 		// attack. Example: an initial delay of 1 and a mouth interval of 0.5 with 3 lasers wait
 		// 2.5 seconds.
-		this.ActionDelay = this.LaserController.InitialDelayRange.y + this.LaserController.MouthIntervalRange.y * (float)laserCount;
+		this.ActionDelay = this.LaserController.InitialDelayRange.y + this.LaserController.MouthIntervalRange.y * laserCount;
 	}
 
 	public void OnHeadFinished()

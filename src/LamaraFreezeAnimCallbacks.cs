@@ -91,7 +91,7 @@ public class LamaraFreezeAnimCallbacks : MonoBehaviour, IPausable
 	private void onShake()
 	{
 		// Alternates the offset between -ShakeOffset and +ShakeOffset on each tick.
-		base.transform.SetLocalX((float)this._shakeDir * this.ShakeOffset);
+		base.transform.SetLocalX(this._shakeDir * this.ShakeOffset);
 		this._shakeDir = -this._shakeDir;
 		this.spawnEarthParticle();
 		this.Audio.PlayOneShot(this.ShakeSfx, this.ShakeVolume * AudioSfxController.GetSfxVolume(), this.ShakePitchRange);
@@ -102,13 +102,13 @@ public class LamaraFreezeAnimCallbacks : MonoBehaviour, IPausable
 		Vector2 vector = base.transform.position;
 		// Runs after the direction flip, so the dust spawns and flies toward the side opposite the
 		// offset just applied.
-		vector.x += (float)this._shakeDir * this.ParticleSpawnArea.Data.Offset.x;
+		vector.x += this._shakeDir * this.ParticleSpawnArea.Data.Offset.x;
 		vector.y += this.ParticleSpawnArea.Data.Offset.y;
 		float num = this.ParticleSpawnArea.Data.Size.x / 2f;
 		vector.x += UnityEngine.Random.Range(-num, num);
 		num = this.ParticleSpawnArea.Data.Size.y / 2f;
 		vector.y += UnityEngine.Random.Range(-num, num);
 		FadeEffect fadeEffect = this.DustParticle.PooledRetain(vector, Quaternion.identity);
-		fadeEffect.GetComponent<Rigidbody2D>().velocity = new Vector2((float)this._shakeDir * UnityEngine.Random.Range(0f, this.MaxParticleVelocity.x), UnityEngine.Random.Range(0f, this.MaxParticleVelocity.y));
+		fadeEffect.GetComponent<Rigidbody2D>().velocity = new Vector2(this._shakeDir * UnityEngine.Random.Range(0f, this.MaxParticleVelocity.x), UnityEngine.Random.Range(0f, this.MaxParticleVelocity.y));
 	}
 }

@@ -18,7 +18,7 @@ public class LorePanelController : MonoBehaviour
 			LoreItem loreItem = allLoreItems[i];
 			LoreItemText component = UnityEngine.Object.Instantiate<GameObject>(TextInstance, MonsterListParent).GetComponent<LoreItemText>();
 			// Rows are 20 units apart, starting 10 down: row 3 sits at -70.
-			component.rectT.anchoredPosition = new Vector2(0f, (float)(-10 - 20 * i));
+			component.rectT.anchoredPosition = new Vector2(0f, -10 - 20 * i);
 			component.loreItem = loreItem;
 			loreItemTexts[i] = component;
 			if (flag)
@@ -161,7 +161,7 @@ public class LorePanelController : MonoBehaviour
 	{
 		// Row height as a fraction of screen height, measured from the bottom; the null camera
 		// treats the position as already in screen space.
-		float num = RectTransformUtility.WorldToScreenPoint(null, toSelect.rectT.position).y / (float)Screen.height;
+		float num = RectTransformUtility.WorldToScreenPoint(null, toSelect.rectT.position).y / Screen.height;
 		float height = this.mainCanvasRect.rect.height;
 		if (num < 0.22f)
 		{

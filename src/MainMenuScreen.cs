@@ -139,11 +139,11 @@ public class MainMenuScreen : ScreenState
                     if (SplashVideoPlayers[i].isPlaying)
                     {
                         int currentFrame = (int)SplashVideoPlayers[i].frame;
-                        float totalFrames = (float)SplashVideoPlayers[i].frameCount;
+                        float totalFrames = SplashVideoPlayers[i].frameCount;
                         // Example: frame 30 of 120 gives 0.25, which is below the default 0.75, so
                         // the player seeks to frame 90. The clamp keeps the target within
                         // 0..frameCount-1.
-                        float curProgress = (float)currentFrame / totalFrames;
+                        float curProgress = currentFrame / totalFrames;
 
                         float skipPoint = 0.75f;
                         VideoSkipSetting skipSetting = SplashVideoPlayers[i].GetComponent<VideoSkipSetting>();

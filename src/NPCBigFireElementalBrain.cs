@@ -111,7 +111,7 @@ public class NPCBigFireElementalBrain : NPCBrain {
 				hitboxCoords.Contains(transform.position, PlayerReference.Transform.position)) {
 				int directionToThrow = _moveForward.dir;
 				
-				RaycastHit2D linecastVar = Physics2D.Linecast(transform.position - Vector3.up, transform.position - Vector3.up + (Vector3.right * (float)directionToThrow * WallCheckDistance), _groundLayerMask);
+				RaycastHit2D linecastVar = Physics2D.Linecast(transform.position - Vector3.up, transform.position - Vector3.up + (Vector3.right * directionToThrow * WallCheckDistance), _groundLayerMask);
 			
 				// A null hit means no ground within WallCheckDistance ahead at 1 unit below her
 				// centre; a hit means she is cornered and always jumps unless noCorneredJump is
@@ -228,7 +228,7 @@ public class NPCBigFireElementalBrain : NPCBrain {
 				// trail origin.
 				int infiniteCheck = 0;
 				while (infiniteCheck++ < 10) {
-					Vector3 probablePosition = offset + Vector3.right * (float)_moveForward.dir * Random.Range(1f, FireInFrontMaxDist);
+					Vector3 probablePosition = offset + Vector3.right * _moveForward.dir * Random.Range(1f, FireInFrontMaxDist);
 					
 					//check for a wall in her way
 					int layerHit = 256;
@@ -495,7 +495,7 @@ public class NPCBigFireElementalBrain : NPCBrain {
 	
 	protected override void ApplyDeath() {
 		//spawns two minions
-		GameObject minion = (GameObject)Instantiate(miniFireElemental, transform.position - Vector3.right, Quaternion.identity);
+		GameObject minion = Instantiate(miniFireElemental, transform.position - Vector3.right, Quaternion.identity);
 		
 		// Both minions are reported through CreatedMinionCallback when it is set; the left one
 		// keeps its default dir and the right one is given dir 1.
@@ -504,7 +504,7 @@ public class NPCBigFireElementalBrain : NPCBrain {
 		}
 		
 		//face right (default)
-		minion = (GameObject)Instantiate(miniFireElemental, transform.position + Vector3.right, Quaternion.identity);
+		minion = Instantiate(miniFireElemental, transform.position + Vector3.right, Quaternion.identity);
 		minion.GetComponent<NPCMoveForward>().dir = 1;
 		
 		if (CreatedMinionCallback != null) {

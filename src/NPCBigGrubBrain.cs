@@ -354,7 +354,7 @@ public class NPCBigGrubBrain : NPCBrain
 	{
 		this._moveForward.deceleration = 0.95f;
 		int dir = this._moveForward.dir;
-		this.JumpDirection(new Vector2((this.FloorSlamJump.x + UnityEngine.Random.Range(-0.1f, 0.1f)) * (float)dir, this.FloorSlamJump.y));
+		this.JumpDirection(new Vector2((this.FloorSlamJump.x + UnityEngine.Random.Range(-0.1f, 0.1f)) * dir, this.FloorSlamJump.y));
 		// Safety timeout: if no landing clears the flags, they are cleared 3 s after the jump
 		// starts so the grub can act again.
 		this._actionResetTimer = new Timer(3f, false, true, new Timer.TimerCallback(this.OnActionShouldBeDone));

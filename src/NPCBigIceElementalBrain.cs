@@ -247,10 +247,10 @@ public class NPCBigIceElementalBrain : NPCBrain
 		Vector2 vector = this.ThrowPosition.localPosition;
 		// The throw point and velocity are mirrored by facing, so they are set up for a
 		// right-facing elemental.
-		vector.x *= (float)this._moveForward.dir;
+		vector.x *= this._moveForward.dir;
 		vector += (Vector2)this.ThrowPosition.parent.position;
 		Vector2 velocity = this.ThrowVelocity;
-		velocity.x *= (float)this._moveForward.dir;
+		velocity.x *= this._moveForward.dir;
 		Rigidbody2D rigidbody2D = UnityEngine.Object.Instantiate<Rigidbody2D>(this.ThrowProjectilePrefab);
 		rigidbody2D.transform.SetPosition2D(vector);
 		rigidbody2D.velocity = velocity;
@@ -458,7 +458,7 @@ public class NPCBigIceElementalBrain : NPCBrain
 		this._moveForward.dir = dir;
 		// Facing is shown by setting the X scale to the direction, so the whole object, including
 		// child throw and bash points, mirrors.
-		this.transform.SetScaleX((float)dir);
+		this.transform.SetScaleX(dir);
 	}
 
 	protected override bool isWeak(NPCID.Affinity affinity)

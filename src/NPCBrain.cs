@@ -506,7 +506,7 @@ public class NPCBrain : MonoBehaviour, IPausable
 		{
 			// Platform speed is added as a per-step displacement while the enemy's own walk is
 			// converted to one by fixedDeltaTime.
-			Vector2 vector = new Vector2((float)_moveForward.speed * (float)_moveForward.dir * Time.fixedDeltaTime, 0f);
+			Vector2 vector = new Vector2(_moveForward.speed * _moveForward.dir * Time.fixedDeltaTime, 0f);
 			_moveForward.rigi.MovePosition(_moveForward.rigi.position + platformSpeed + vector);
 		}
 	}
@@ -527,7 +527,7 @@ public class NPCBrain : MonoBehaviour, IPausable
 		{
 			// Trap damage is the trap's attack power times TrapDamageMult, rounded: power 10 at
 			// 1.5 deals 15.
-			_npcid.Damage(Mathf.RoundToInt((float)trapObject.GetComponent<NPCID>().attackpower * TrapDamageMult), trapObject);
+			_npcid.Damage(Mathf.RoundToInt(trapObject.GetComponent<NPCID>().attackpower * TrapDamageMult), trapObject);
 			if (!TrapStunAnimName.IsEmpty() && _anim != null)
 			{
 				_anim.Play(TrapStunAnimName);
@@ -607,7 +607,7 @@ public class NPCBrain : MonoBehaviour, IPausable
 		}
 		if (target.gameObject.tag == "heroattack")
 		{
-			int num = Mathf.RoundToInt((float)GlobalStats.globstats.HeroStats.Strength * target.GetComponent<heroattack>().charge_multiplier);
+			int num = Mathf.RoundToInt(GlobalStats.globstats.HeroStats.Strength * target.GetComponent<heroattack>().charge_multiplier);
 			_npcid.Damage(num, target.gameObject);
 			// Damage accumulates into _hurtThreshold, which drains at HurtThresholdFalloff per
 			// second; only enough damage in a short window, above HitStunThreshold, causes a stun.
@@ -619,7 +619,7 @@ public class NPCBrain : MonoBehaviour, IPausable
 			if (GlobalStats.AssistBoostedAttackEnabled)
 			{
 				// With the assist boost on, companion damage doubles: power 7 becomes 14.
-				num2 = Mathf.RoundToInt((float)num2 * 2f);
+				num2 = Mathf.RoundToInt(num2 * 2f);
 			}
 			_npcid.Damage(num2, target.gameObject);
 			_hurtThreshold += num2;

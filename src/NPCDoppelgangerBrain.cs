@@ -784,10 +784,10 @@ public class NPCDoppelgangerBrain : NPCBrain
 
         // The arm body is centred half its length out from the start point and scaled 20 per unit
         // of length (3.5 → 70). The cap sits at the tip.
-        StabArm.SetLocalX(StabArmStartPos.localPosition.x + (float)_moveForward.dir * length * 0.5f);
-        StabArmCloseCollider.transform.SetLocalX(Mathf.Abs(StabArmCloseCollider.transform.localPosition.x) * (float)_moveForward.dir);
+        StabArm.SetLocalX(StabArmStartPos.localPosition.x + _moveForward.dir * length * 0.5f);
+        StabArmCloseCollider.transform.SetLocalX(Mathf.Abs(StabArmCloseCollider.transform.localPosition.x) * _moveForward.dir);
         StabArm.SetScaleX(length * 20.0f);
-        StabArmCap.transform.SetLocalX(StabArmStartPos.localPosition.x + (float)_moveForward.dir * length);
+        StabArmCap.transform.SetLocalX(StabArmStartPos.localPosition.x + _moveForward.dir * length);
     }
 
     private void useWhipHitbox(int i)

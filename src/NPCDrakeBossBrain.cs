@@ -904,7 +904,7 @@ public class NPCDrakeBossBrain : NPCBrain
     void OnShoot()
 	{
 		ProjectileLaunchPosition.SetLocalX(Mathf.Abs(ProjectileLaunchPosition.localPosition.x) * _moveForward.dir);
-		Rigidbody2D instance = Instantiate(Projectile, ProjectileLaunchPosition.position, Quaternion.identity) as Rigidbody2D;
+		Rigidbody2D instance = Instantiate(Projectile, ProjectileLaunchPosition.position, Quaternion.identity);
 		instance.transform.SetScaleX(_moveForward.dir);
 		_projectileSpawns.Add(instance.gameObject);
 
@@ -971,7 +971,7 @@ public class NPCDrakeBossBrain : NPCBrain
 	void OnAirShoot()
 	{
 		ProjectileLaunchPosition.SetLocalX(Mathf.Abs(ProjectileLaunchPosition.localPosition.x) * _moveForward.dir);
-		Rigidbody2D instance = Instantiate(Projectile, ProjectileLaunchPosition.position, Quaternion.identity) as Rigidbody2D;
+		Rigidbody2D instance = Instantiate(Projectile, ProjectileLaunchPosition.position, Quaternion.identity);
 		instance.transform.SetScaleX(1f);
 		instance.transform.Rotate(0f, 0f, -90f);
 		instance.velocity = new Vector2(0f, -AirProjectileSpeed);

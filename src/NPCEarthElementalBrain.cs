@@ -94,7 +94,7 @@ public class NPCEarthElementalBrain : NPCBrain
 	void shootProjectile()
 	{
 		_remainingShots--;
-		projectile shot = (projectile)Instantiate(Projectile, transform.position, Quaternion.identity);
+		projectile shot = Instantiate(Projectile, transform.position, Quaternion.identity);
 		Vector2 shotDirection = ((Vector2)(PlayerReference.Transform.position - transform.position)).normalized;
 		shot.GetComponent<Rigidbody2D>().velocity = shotDirection * ShotSpeed;
 		// Angle is unsigned, so shots above and below the creature get the same rotation

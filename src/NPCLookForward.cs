@@ -101,7 +101,7 @@ public class NPCLookForward : MonoBehaviour, IPausable
 
     if(canFlipMainColliders)
     {for(int i=0; i<_bodyColliders.Length; ++i)
-      {_bodyColliders[i].offset = new Vector2((float)_bodyCollidersOrigOffsets[i].x * (int)direction, _bodyCollidersOrigOffsets[i].y);
+      {_bodyColliders[i].offset = new Vector2(_bodyCollidersOrigOffsets[i].x * (int)direction, _bodyCollidersOrigOffsets[i].y);
       }
     }
 

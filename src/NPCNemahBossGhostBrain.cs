@@ -95,7 +95,7 @@ public class NPCNemahBossGhostBrain : NPCBrain
         {
             _destinationCenter += (Vector2)Destinations[i].position;
         }
-        _destinationCenter /= (float)Destinations.Length;
+        _destinationCenter /= Destinations.Length;
 
         var notifier = GetComponent<EventNotifier>();
         notifier.Listen(ENTER_CORE, this, enterCore);

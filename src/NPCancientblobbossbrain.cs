@@ -226,7 +226,7 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 		{
 			moveforward.no_gravity = true;
 			moveforward.rigi.gravityScale = -0.5f;
-			actiondelay = 7.5f - (float)current_boss_phase;
+			actiondelay = 7.5f - current_boss_phase;
 			lookforward.needscollision = false;
 			moveforward.speed = 0f;
 			has_stuckup = true;
@@ -243,7 +243,7 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 		if (upside_down && has_stuckup && actiondelay <= 0f)
 		{
 			anim.Play("ancientblob_body_jumpfall_anim");
-			actiondelay = 8.5f - (float)current_boss_phase;
+			actiondelay = 8.5f - current_boss_phase;
 		}
 		if (invincibility > 0f)
 		{
@@ -447,7 +447,7 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 				{
 					moveforward.dir = 1;
 				}
-				jumpforwardspeed = 11.5f - (float)current_boss_phase;
+				jumpforwardspeed = 11.5f - current_boss_phase;
 				anim.Play("ancientblob_body_jump_anim");
 				actiondelay = 7f + Random.Range(0f, 2.5f);
 				actionchoice = 0;
@@ -478,7 +478,7 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 				float num3 = Vector2.Distance(base.transform.position, center.transform.position);
 				jumpforwardspeed = 1f + num3;
 				anim.Play("ancientblob_body_jump_anim");
-				actiondelay = 11.5f - (float)current_boss_phase;
+				actiondelay = 11.5f - current_boss_phase;
 				actionchoice = 0;
 				break;
 			case 10:
@@ -510,7 +510,7 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 					{
 						moveforward.dir = 1;
 					}
-					jumpforwardspeed = 11.5f + (float)Random.Range(0, 2) - current_boss_phase / 2;
+					jumpforwardspeed = 11.5f + Random.Range(0, 2) - current_boss_phase / 2;
 					anim.Play("ancientblob_body_jump_anim");
 				}
 				actiondelay = 10 + Random.Range(0, 2);
@@ -637,7 +637,7 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 				float num4 = Random.Range(0, 180);
 				// Converts a random 0 to 180 degree angle to radians so the particles spray in an
 				// upper half-circle.
-				float num5 = num4 / 180f * (float)Mathf.PI;
+				float num5 = num4 / 180f * Mathf.PI;
 				component.GetComponent<Rigidbody2D>().MoveRotation(num4);
 				component.GetComponent<Rigidbody2D>().velocity = new Vector3(7f * Mathf.Cos(num5), 10f * Mathf.Sin(num5));
 			}
@@ -650,7 +650,7 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 		}
 		else if (stuntimer > 0f)
 		{
-			moveforward.rigi.AddForce(new Vector2(stuntimer * 1500f * (float)moveforward.dir, 0f));
+			moveforward.rigi.AddForce(new Vector2(stuntimer * 1500f * moveforward.dir, 0f));
 			moveforward.speed = 0f;
 		}
 	}
@@ -668,7 +668,7 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 			npcid.life -= 120;
 			rune_hurt_cooldown = 0.15f;
 			runeslash.PooledRetain(new Vector2(base.transform.position.x, base.transform.position.y - 0.5f), Quaternion.identity);
-			moveforward.rigi.velocity = new Vector2((float)Random.Range(-18, 18), (float)Random.Range(-15, 10));
+			moveforward.rigi.velocity = new Vector2(Random.Range(-18, 18), Random.Range(-15, 10));
 			rune_was_hurt_this_regen = true;
 			GetComponent<AudioSource>().pitch = 0.2f + Random.Range(0f, 0.3f);
 			GetComponent<AudioSource>().PlayOneShot(runeslashsound, Random.Range(0.35f, 0.45f) * AudioSfxController.GetSfxVolume());
@@ -689,7 +689,7 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 					base.gameObject.GetComponent<AudioSource>().PlayOneShot(blobhit, 0.3f * AudioSfxController.GetSfxVolume());
 					if (target.gameObject.tag == "heroattack")
 					{
-						npcid.Damage(Mathf.RoundToInt((float)GlobalStats.globstats.HeroStats.Strength * target.GetComponent<heroattack>().charge_multiplier), target.gameObject);
+						npcid.Damage(Mathf.RoundToInt(GlobalStats.globstats.HeroStats.Strength * target.GetComponent<heroattack>().charge_multiplier), target.gameObject);
 					}
 					if (target.gameObject.tag == "companionattack")
 					{
@@ -697,7 +697,7 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 						if (GlobalStats.AssistBoostedAttackEnabled)
 						{
 							// Assist boost doubles companion damage, rounded to an int.
-							attackPower = Mathf.RoundToInt((float)attackPower * 2f);
+							attackPower = Mathf.RoundToInt(attackPower * 2f);
 						}
 						npcid.Damage(attackPower, target.gameObject);
 					}
@@ -754,14 +754,14 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 		FadeEffect2.PooledRetain(target.transform.position, Quaternion.identity);
 		Component component = Object.Instantiate(FadeEffect3, target.transform.position, Quaternion.identity);
 		float num = Random.Range(0, 180);
-		float num2 = num / 180f * (float)Mathf.PI;
+		float num2 = num / 180f * Mathf.PI;
 		component.GetComponent<Rigidbody2D>().MoveRotation(num);
 		component.GetComponent<Rigidbody2D>().velocity = new Vector3(5.025f * Mathf.Cos(num2), 6f * Mathf.Sin(num2));
 		for (int i = 0; i < 3; i++)
 		{
 			Component component2 = FadeEffect.PooledRetain(target.transform.position, Quaternion.identity);
 			float num3 = Random.Range(0, 180);
-			float num4 = num3 / 180f * (float)Mathf.PI;
+			float num4 = num3 / 180f * Mathf.PI;
 			component2.GetComponent<Rigidbody2D>().MoveRotation(num3);
 			component2.GetComponent<Rigidbody2D>().velocity = new Vector3(4f * Mathf.Cos(num4), 4f * Mathf.Sin(num4));
 		}
@@ -776,7 +776,7 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 	{
 		Component component = Object.Instantiate(FadeEffect4, charge_particle_spawn.transform.position, Quaternion.identity);
 		float num = Random.Range(0, 180);
-		float num2 = num / 180f * (float)Mathf.PI;
+		float num2 = num / 180f * Mathf.PI;
 		component.GetComponent<Rigidbody2D>().MoveRotation(num);
 		component.GetComponent<Rigidbody2D>().velocity = new Vector3(3 + Random.Range(0, 8) * moveforward.dir, 6f * Mathf.Sin(num2));
 		if (Random.Range(0, 2) == 0)
@@ -858,8 +858,8 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 			while (particleblob < 5)
 			{
 				yield return PausableWait.WaitForSecondsPausable(this, Random.Range(0.1f, 0.22f));
-				Component component = Object.Instantiate(largeblobparticle, ((Component)this).transform.position, Quaternion.identity);
-				component.transform.position = new Vector2(((Component)this).transform.position.x - 1f + Random.Range(0f, 2f), ((Component)this).transform.position.y - 0.6f + Random.Range(0f, 1f));
+				Component component = Object.Instantiate(largeblobparticle, this.transform.position, Quaternion.identity);
+				component.transform.position = new Vector2(this.transform.position.x - 1f + Random.Range(0f, 2f), this.transform.position.y - 0.6f + Random.Range(0f, 1f));
 				component.GetComponent<Rigidbody2D>().velocity = new Vector3(1 + Random.Range(0, 2) * (moveforward.dir * -1), 1f);
 				particleblob2 = particleblob;
 				particleblob = particleblob2 + 1;
@@ -870,8 +870,8 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 		while (particleblob < 5)
 		{
 			yield return PausableWait.WaitForSecondsPausable(this, Random.Range(0.1f, 0.22f));
-			Component component2 = Object.Instantiate(largeblobparticle2, ((Component)this).transform.position, Quaternion.identity);
-			component2.transform.position = new Vector2(((Component)this).transform.position.x - 1f + Random.Range(0f, 2f), ((Component)this).transform.position.y - 0.6f + Random.Range(0f, 1f));
+			Component component2 = Object.Instantiate(largeblobparticle2, this.transform.position, Quaternion.identity);
+			component2.transform.position = new Vector2(this.transform.position.x - 1f + Random.Range(0f, 2f), this.transform.position.y - 0.6f + Random.Range(0f, 1f));
 			component2.GetComponent<Rigidbody2D>().velocity = new Vector3(1 + Random.Range(0, 2) * (moveforward.dir * -1), 1f);
 			particleblob2 = particleblob;
 			particleblob = particleblob2 + 1;
@@ -883,16 +883,16 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 		FadeEffect fadeEffect = Object.Instantiate(largeblobparticle3, base.transform.position, Quaternion.identity);
 		FadeEffect fadeEffect2 = Object.Instantiate(largeblobparticle3, base.transform.position, Quaternion.identity);
 		float num = Random.Range(0, 180);
-		float num2 = num / 180f * (float)Mathf.PI;
+		float num2 = num / 180f * Mathf.PI;
 		component.transform.position = new Vector2(base.transform.position.x - 1.5f + Random.Range(0f, 2f), base.transform.position.y - 0.3f + Random.Range(0f, 1f));
 		fadeEffect.transform.position = new Vector2(base.transform.position.x - 0.5f + Random.Range(0f, 2f), base.transform.position.y - 0.3f + Random.Range(0f, 1f));
 		fadeEffect2.transform.position = new Vector2(base.transform.position.x + 0.5f + Random.Range(0f, 2f), base.transform.position.y - 0.3f + Random.Range(0f, 1f));
 		component.GetComponent<Rigidbody2D>().MoveRotation(num);
-		component.GetComponent<Rigidbody2D>().velocity = new Vector3(-5 + Random.Range(-5, 3), 15f + (float)Random.Range(-5, 3) * Mathf.Sin(num2));
+		component.GetComponent<Rigidbody2D>().velocity = new Vector3(-5 + Random.Range(-5, 3), 15f + Random.Range(-5, 3) * Mathf.Sin(num2));
 		fadeEffect.GetComponent<Rigidbody2D>().MoveRotation(num);
-		fadeEffect.GetComponent<Rigidbody2D>().velocity = new Vector3(-4 + Random.Range(0, 9), 16f + (float)Random.Range(-5, 6) * Mathf.Sin(num2));
+		fadeEffect.GetComponent<Rigidbody2D>().velocity = new Vector3(-4 + Random.Range(0, 9), 16f + Random.Range(-5, 6) * Mathf.Sin(num2));
 		fadeEffect2.GetComponent<Rigidbody2D>().MoveRotation(num);
-		fadeEffect2.GetComponent<Rigidbody2D>().velocity = new Vector3(5 + Random.Range(-3, 5), 15f + (float)Random.Range(-5, 3) * Mathf.Sin(num2));
+		fadeEffect2.GetComponent<Rigidbody2D>().velocity = new Vector3(5 + Random.Range(-3, 5), 15f + Random.Range(-5, 3) * Mathf.Sin(num2));
 	}
 	private IEnumerator RegenParticle(int particles)
 	{
@@ -900,17 +900,17 @@ public class NPCancientblobbossbrain : MonoBehaviour, IPausable
 		while (particleblob < particles)
 		{
 			yield return PausableWait.WaitForSecondsPausable(this, Random.Range(0.03f, 0.15f));
-			Component component = Object.Instantiate(largeblobparticle2, ((Component)this).transform.position, Quaternion.identity);
-			component.transform.position = new Vector2(((Component)this).transform.position.x + Random.Range(-0.5f, 0.5f), ((Component)this).transform.position.y + Random.Range(-1f, 0f));
+			Component component = Object.Instantiate(largeblobparticle2, this.transform.position, Quaternion.identity);
+			component.transform.position = new Vector2(this.transform.position.x + Random.Range(-0.5f, 0.5f), this.transform.position.y + Random.Range(-1f, 0f));
 			component.GetComponent<Rigidbody2D>().isKinematic = true;
 			component.GetComponent<SpriteRenderer>().sortingLayerName = "enemies";
 			int num2 = particleblob + 1;
 			particleblob = num2;
 		}
-		FadeEffect fadeEffect = Object.Instantiate(largeblobparticlereverse, ((Component)this).transform.position, Quaternion.identity);
-		fadeEffect.transform.position = new Vector2(((Component)this).transform.position.x + Random.Range(-3.5f, 3.5f), ((Component)this).transform.position.y + Random.Range(-2f, 2f));
-		float num4 = Vector2.Distance(fadeEffect.transform.position, ((Component)this).transform.position);
-		Vector2 vector = (((Component)this).transform.position - new Vector3(fadeEffect.transform.position.x, fadeEffect.transform.position.y + 1f, 0f)).normalized;
+		FadeEffect fadeEffect = Object.Instantiate(largeblobparticlereverse, this.transform.position, Quaternion.identity);
+		fadeEffect.transform.position = new Vector2(this.transform.position.x + Random.Range(-3.5f, 3.5f), this.transform.position.y + Random.Range(-2f, 2f));
+		float num4 = Vector2.Distance(fadeEffect.transform.position, this.transform.position);
+		Vector2 vector = (this.transform.position - new Vector3(fadeEffect.transform.position.x, fadeEffect.transform.position.y + 1f, 0f)).normalized;
 		fadeEffect.GetComponent<Rigidbody2D>().velocity = vector * num4;
 	}
 	private void OnJumpSound()

@@ -736,7 +736,7 @@ public class NPCchtalboss1brain : MonoBehaviour, IPausable
         {
             // While stunned, the knockback force scales with the remaining stun time: at 0.6 s it
             // is 900 along dir.
-            moveforward.rigi.AddForce(new Vector2(stuntimer * 1500f * (float)moveforward.dir, 0f));
+            moveforward.rigi.AddForce(new Vector2(stuntimer * 1500f * moveforward.dir, 0f));
             moveforward.speed = 0f;
         }
     }
@@ -761,7 +761,7 @@ public class NPCchtalboss1brain : MonoBehaviour, IPausable
                 _audioSource.PlayOneShot(hit, 0.3f * AudioSfxController.GetSfxVolume());
                 if (target.gameObject.tag == "heroattack")
                 {
-                    npcid.Damage(Mathf.RoundToInt((float)GlobalStats.globstats.HeroStats.Strength * target.GetComponent<heroattack>().charge_multiplier), target.gameObject);
+                    npcid.Damage(Mathf.RoundToInt(GlobalStats.globstats.HeroStats.Strength * target.GetComponent<heroattack>().charge_multiplier), target.gameObject);
                 }
 
                 invincibility = 15f;
@@ -769,7 +769,7 @@ public class NPCchtalboss1brain : MonoBehaviour, IPausable
                 // hurt_threshold accumulates recent damage and decays at 50 per second. Once it
                 // exceeds 150, the boss plays a stagger (wounded) animation, at most once per
                 // wound_cooldown of 45 (0.9 s).
-                hurt_threshold += Mathf.RoundToInt((float)GlobalStats.globstats.HeroStats.Strength * target.GetComponent<heroattack>().charge_multiplier);
+                hurt_threshold += Mathf.RoundToInt(GlobalStats.globstats.HeroStats.Strength * target.GetComponent<heroattack>().charge_multiplier);
                 if (uninterruptable <= 0f && hurt_threshold > 150f && moveforward.grounded && wound_cooldown <= 0f && !anim.GetCurrentAnimatorStateInfo(0).IsName("chtal_teleport_disappears_anim"))
                 {
                     anim.Play("chtal_wounded_anim");
@@ -814,7 +814,7 @@ public class NPCchtalboss1brain : MonoBehaviour, IPausable
             if (GlobalStats.AssistBoostedAttackEnabled)
             {
                 // Assist boost doubles companion damage, rounded to the nearest integer.
-                num = Mathf.RoundToInt((float)num * 2f);
+                num = Mathf.RoundToInt(num * 2f);
             }
 
             npcid.Damage(num, target.gameObject);

@@ -266,7 +266,7 @@ public class NPCfrogbrain : NPCBrain
 	}
     void OnAttack()
 	{
-		projectile bullet = Instantiate(frog_bullet, new Vector3(transform.position.x, transform.position.y, transform.position.z), Quaternion.identity) as projectile;
+		projectile bullet = Instantiate(frog_bullet, new Vector3(transform.position.x, transform.position.y, transform.position.z), Quaternion.identity);
 		// The spawn height depends on whether the frog's scale is exactly (1,1,1).
 		if (transform.localScale == new Vector3(1, 1, 1)) { bullet.transform.position = new Vector2(bullet.transform.position.x, bullet.transform.position.y + 0.01f); } else {bullet.transform.position = new Vector2(bullet.transform.position.x, bullet.transform.position.y - 0.11f);}
         if ( _moveForward.dir == 1 )

@@ -210,7 +210,7 @@ public class NemahBossFlowHandler : MonoBehaviour, INemahSkeletonHandler, IPausa
 		}
 		else {
 			//ghost has to respawn
-			_ghostSpawnPosition = (PlantController.PlantObject != null ? PlantController.PlantObject.transform.parent.position : (Vector3)eventCast.SkeletonObject.transform.position);
+			_ghostSpawnPosition = (PlantController.PlantObject != null ? PlantController.PlantObject.transform.parent.position : eventCast.SkeletonObject.transform.position);
 			_ghostSpawnTimer.resetAndStart();
 		}
 	}

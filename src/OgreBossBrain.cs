@@ -1132,7 +1132,7 @@ public class OgreBossBrain : NPCBrain
 		}
 		else
 		{
-			proj = Instantiate(ThrowProjectilePrefab) as Rigidbody2D;
+			proj = Instantiate(ThrowProjectilePrefab);
 		}
 
 		Physics2D.IgnoreCollision(SpinAttackDamagerC, proj.GetComponent<Collider2D>());

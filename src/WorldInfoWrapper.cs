@@ -122,7 +122,7 @@ public static class WorldInfoWrapper
 			WorldInfo.LevelQuad levelQuad = Info.level_quads[i];
 			// Reference check skips the current quad, whose shifted bounds would overlap itself.
 			// The first overlap in array order wins.
-			if ((object)levelQuad != (object)currentLevelQuad)
+			if (levelQuad != currentLevelQuad)
 			{
 				IntegerBounds levelQuadBounds = new IntegerBounds(levelQuad.x, levelQuad.y, levelQuad.width, levelQuad.height);
 				if (levelQuadBounds.Overlaps(bounds))

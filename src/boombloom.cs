@@ -61,7 +61,7 @@ public class boombloom : MonoBehaviour {
 	
 	void explode()
 	{
-		GameObject lExplosion = Instantiate(explosionDeath, transform.position, Quaternion.identity) as GameObject;
+		GameObject lExplosion = Instantiate(explosionDeath, transform.position, Quaternion.identity);
 		// Tagging the explosion with this ID lets neighbouring blooms, and breakables that accept
 		// BOOMBLOOM, react to it, which chains explosions.
 		lExplosion.GetComponent<NPCID> ().ID = BLOOM_EXPLODE_ID;
