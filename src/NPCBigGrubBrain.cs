@@ -208,7 +208,7 @@ public class NPCBigGrubBrain : NPCBrain
 				this._moveForward.deceleration = 0.95f;
 				// Recoil x is flipped against the current facing, so a positive
 				// ChargeHitWallRecoil.x always pushes away from the wall.
-				this.JumpDirection(new Vector2(this.ChargeHitWallRecoil.x * (float)(-(float)this._moveForward.dir), this.ChargeHitWallRecoil.y));
+				this.JumpDirection(new Vector2(this.ChargeHitWallRecoil.x * -this._moveForward.dir, this.ChargeHitWallRecoil.y));
 				CameraShakeHelpers.ShakeWithImpact(Camera.main, 1f);
 			}
 		}
