@@ -134,11 +134,16 @@ public class Companion : MonoBehaviour, IPausable
         _attackCooldownTimer.complete();
         _attackedEvent = new CompanionAttackedEvent();
 
+        listenForEvents();
+	}
+
+    private void listenForEvents()
+    {
         GlobalEvents.Listen("SAVE", this, onSave);
         GlobalEvents.Listen("POST_ROOM_SWITCH", this, onPostRoomTransition);
         GlobalEvents.Listen("COMPANION_ATTACK", this, onCompanionAttack);
         GlobalEvents.Listen("COMPANION_RECHARGE", this, onRecharge);
-	}
+    }
 
 	private void Start()
 	{
@@ -824,10 +829,7 @@ public class Companion : MonoBehaviour, IPausable
         if (_listenersRemoved)
         {
             _listenersRemoved = false;
-            GlobalEvents.Listen("SAVE", this, onSave);
-            GlobalEvents.Listen("POST_ROOM_SWITCH", this, onPostRoomTransition);
-            GlobalEvents.Listen("COMPANION_ATTACK", this, onCompanionAttack);
-            GlobalEvents.Listen("COMPANION_RECHARGE", this, onRecharge);
+            listenForEvents();
             if (_paused)
             {
                 GlobalEvents.Listen("EnemyHurt", this, onDamageEnemy);
