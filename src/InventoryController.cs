@@ -125,9 +125,7 @@ public class InventoryController : MonoBehaviour
         // 20, holding 18 and adding 5 gives 20.
         changedItem.Quantity = Mathf.Min(GlobalStats.globstats.HeroStats.MaxQuantity[changedItem.Type.MaxQuantityType], changedItem.Quantity + amount);
         _quantityEvent.ChangedItem = changedItem;
-        // ChangedIndex carries the current selection rather than changedIndex; listeners find the
-        // changed item through ChangedItem.
-        _quantityEvent.ChangedIndex = CurrentSelection;
+        _quantityEvent.ChangedIndex = changedIndex;
         GlobalEvents.SendEvent(_quantityEvent, false);
 
         if (!changedItem.HasBeenFound)

@@ -411,12 +411,12 @@ public class LamaraBossMainBrain : NPCBrain
 
 	private void enableDropsAction()
 	{
-		this.DropController.PauseSpawning();
+		this.DropController.ResumeSpawning();
 	}
 
 	private void disableDropsAction()
 	{
-		this.DropController.ResumeSpawning();
+		this.DropController.PauseSpawning();
 	}
 
 	private void coreWatchAction()

@@ -201,9 +201,6 @@ public class NPCAuraReactiveEnemyBrain : NPCBrain
         else if(_changeDirCooldown.Completed)
             _diffNorm = dirToCenter.normalized;
 
-        // The steer speed is reset to zero each call, so it is always one random delta step and
-        // the range clamps rarely apply.
-        _steerSpeed = 0f;
         if(_increasingSteerSpeed)
         {
             _steerSpeed += Random.Range(SteerSpeedDeltaRange.x, SteerSpeedDeltaRange.y);

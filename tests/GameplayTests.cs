@@ -167,6 +167,74 @@ public class GameplayTests : World
 		Assert.Empty(Errors);
 	}
 
+	/// <summary>A wraith wandering right toward a centre straight above it turns by its steer speed on each move (a range
+	/// of exactly 10 degrees, with no change per move): after its two moves in 0.75 s it heads 20 degrees up.</summary>
+	[Fact]
+	public void AWraithTurnsByItsSteerSpeedOnEachMove()
+	{
+		Player(new Vector2(100f, 0f));
+		Rigidbody2D body = null;
+		Engine.Build(() =>
+		{
+			var go = new GameObject("wraith");
+			body = go.AddComponent<Rigidbody2D>();
+			body.gravityScale = 0f;
+			go.AddComponent<SpriteRenderer>();
+			go.AddComponent<Animator>();
+			go.AddComponent<NPCID>().life = 10;
+			var wraith = go.AddComponent<NPCAuraReactiveEnemyBrain>();
+			wraith.UsesAwareness = false;
+			wraith.ActionDelay = 0f;
+			wraith.MoveCooldownRange = new Vector2(0.5f, 0.5f);
+			wraith.SteerSpeedRange = new Vector2(10f, 10f);
+			wraith.SteerSpeedDeltaRange = Vector2.zero;
+			wraith.WanderCenters.Add(new GameObject("centre").transform);
+			wraith.WanderCenters[0].position = new Vector2(0f, 50f);
+		});
+		body.velocity = Vector2.right;
+		Frames(45);
+		Assert.Equal(20f, Vector2.Angle(Vector2.right, body.velocity), 1);
+		Assert.Empty(Errors);
+	}
+
+	/// <summary>A Lamara phase entered as its phase handler enters it (the brain's phase, then the glob drops started):
+	/// its sequence's DisableDrops stops the drop spawners and, after a wait, EnableDrops starts them again.</summary>
+	[Fact]
+	public void ALamaraPhaseStopsAndStartsItsGlobDrops()
+	{
+		LamaraBossMainBrain lamara = null;
+		Engine.Build(() =>
+		{
+			var core = new GameObject("core");
+			core.AddComponent<SpriteRenderer>();
+			core.AddComponent<NPCID>().life = 100;
+			var coreBrain = core.AddComponent<LamaraBossCoreBrain>();
+			coreBrain.enabled = false;
+			var go = new GameObject("lamara");
+			go.AddComponent<SpriteRenderer>();
+			go.AddComponent<NPCID>().life = 100;
+			lamara = go.AddComponent<LamaraBossMainBrain>();
+			lamara.UsesAwareness = false;
+			lamara.NewPhaseActionDelay = 0f;
+			lamara.WaitDurationRange = new Vector2(1f, 1f);
+			lamara.DropController = new GameObject("drops").AddComponent<LamaraGlobDropController>();
+			lamara.DropController.Spawners = new[] { new GameObject("spawner").AddComponent<ProjectileSpawner>() };
+			lamara.ActionStates = new[] { new LamaraBossMainBrain.LamaraActionState { Name = "Phase",
+				ActionSequence = new[] { LamaraBossMainBrain.LamaraAction.DisableDrops, LamaraBossMainBrain.LamaraAction.Wait,
+					LamaraBossMainBrain.LamaraAction.EnableDrops, LamaraBossMainBrain.LamaraAction.Wait },
+				Cores = new[] { coreBrain } } };
+		});
+		lamara.EnterPhase("Phase");
+		lamara.DropController.StartSpawning(new Vector2(0.5f, 0.5f));
+		ProjectileSpawner spawner = lamara.DropController.Spawners[0];
+		Assert.True(spawner.IsRunning);
+		Frames(20);
+		Assert.False(spawner.IsRunning);
+		Frames(60);
+		Assert.True(spawner.IsRunning);
+		Assert.Empty(Errors);
+	}
+
 	/// <summary>A world saved by WorldInfoWrapper (JSON beside the .dat it reads) and gathered again: the room lookup finds
 	/// a room by its name with all its fields, and gives null for a name no room has.</summary>
 	[Fact]

@@ -190,7 +190,8 @@ public class WorldScreensTests : World
 	}
 
 	/// <summary>The item wheel, opened with its button held: the found items' slots show, a direction selects the
-	/// item in that slot, and releasing the button closes it with time running again.</summary>
+	/// item in that slot, and releasing the button closes it with time running again; an item picked up after that is
+	/// told by its own slot.</summary>
 	[Fact]
 	public void TheItemWheelSelectsTheItemInTheHeldDirectionAndClosesOnRelease()
 	{
@@ -226,6 +227,12 @@ public class WorldScreensTests : World
 		Assert.Equal(1, player.Inventory.CurrentSelection);
 		Assert.False(Open("Choose Item"));
 		Assert.Equal(1f, Time.timeScale);
+
+		// A stone picked up while the berry is selected is told as a change of the stone's slot.
+		int changedIndex = -1;
+		GlobalEvents.Listen(InventoryQuantityChangeEvent.NAME, hud, e => changedIndex = ((InventoryQuantityChangeEvent)e).ChangedIndex);
+		player.Inventory.AcquireItem("Stone");
+		Assert.Equal(0, changedIndex);
 		NoErrors();
 	}
 
