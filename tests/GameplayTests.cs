@@ -212,7 +212,7 @@ public class GameplayTests : World
 			coreBrain.enabled = false;
 			var go = new GameObject("lamara");
 			go.AddComponent<SpriteRenderer>();
-			go.AddComponent<NPCID>().life = 100;
+			go.AddComponent<NPCID>();
 			lamara = go.AddComponent<LamaraBossMainBrain>();
 			lamara.UsesAwareness = false;
 			lamara.NewPhaseActionDelay = 0f;
